@@ -1,0 +1,569 @@
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using DG.Tweening;
+using TMPro;
+using UnityEngine.UI;
+using Newtonsoft.Json;
+using Wind.Advertisements.Android;
+using System;
+
+public partial class mainGame : MonoBehaviour
+{
+    public List<enemy> enemyNow = new List<enemy>();
+    public List<GameObject> enemyNode = new List<GameObject>();
+
+    public List<card> goodPackNow = new List<card>();//拿到的物品
+    public List<card> badPackNow = new List<card>();//拿到的垃圾
+    public List<card> fightPack = new List<card>();
+    public List<skill> skillPack = new List<skill>();
+    public card[] handPack = new card[4];//手牌
+    public GameObject[] handNode = new GameObject[4];
+
+    public bool buildingMoveState = true;
+    public float bgmVolume = 1f;
+    public float sfxVolume = 1f;
+    public List<int[]> codeDoneList = new List<int[]>();
+
+    private List<GameObject> buildFList = new List<GameObject>();
+    private List<GameObject> buildBList = new List<GameObject>();
+
+    public float bgmVolumeBase = 0.3f;
+    public float gameTimeScale = 1f;
+
+
+    
+
+    public int streetNum = 1;
+    public List<int> randCommonEnemyArray = new List<int>();
+    public List<int> randBossEnemyArray = new List<int>();
+    public List<int> randEvent = new List<int>();//随机事件池
+
+    public int[] buffNum = new int[3];
+
+    /// <summary>
+    /// Assumes every enemy in enemyNow and playerNow has a walkAudio.
+    /// </summary>
+    public void muteAllWalkAudio(bool mute) {
+        for (int i = 0; i < enemyNow.Count; i++) {
+            enemyNow[i].walkAudio.mute = mute;
+        }
+        playerNow.walkAudio.mute = mute;
+    }
+
+
+    /// <summary>
+    /// Winning ending: the player speaks, social node walks in, the player is knocked off screen,
+    /// then the camera-style zoom plays before endShow(true).
+    /// </summary>
+    IEnumerator winEndingShow() {
+        playerNow.showTalk(43, 2f, 0);
+        tools.playAudio("win", false, 1f);
+        yield return new WaitForSeconds(3f);
+        socialNode.SetActive(true);
+        // The 10 s walk tween runs on while the waits below total 10 s, so it stops when the walk
+        // animation is turned off.
+        socialNode.transform.DOLocalMoveX(-100f, 10f);
+        socialNode.GetComponentInChildren<Animator>().SetBool("walk", true);
+        playerNow.showTalk(44, 2f, 1);
+        yield return new WaitForSeconds(3f);
+        playerNow.showTalk(47, 2f, 1);
+        // Flipping X to -1 turns the player round to face the arriving social node.
+        playerNow.transform.Find("player").localScale = new Vector3(-1f, 1f, 1f);
+        playerNow.transform.Find("player/face").GetComponent<Image>().sprite = tools.faceImage.GetSprite("-1");
+        tools.playAudio("loss", false, 1f);
+        yield return new WaitForSeconds(4f);
+        // Move and rotate both last 0.5 s, so the player flies off and spins at once.
+        playerNow.transform.DOLocalMove((Vector2)new Vector2(-1000f, 500f), 0.5f);
+        playerNow.transform.DOLocalRotate(new Vector3(0f, 0f, 350f), 0.5f);
+        playerNow.changeWalkState(false);
+        tools.playAudio("damage", false, 1f);
+        yield return new WaitForSeconds(3f);
+        socialNode.GetComponentInChildren<Animator>().SetBool("walk", false);
+        // These five tweens all last 3 s and the wait after is 4 s, so the zoom finishes before
+        // endShow runs.
+        line1.transform.DOLocalMoveY(-250f, 3f);
+        line2.transform.DOLocalMoveY(-300f, 3f);
+        groundNode.transform.DOLocalMoveY(-275.5f, 3f);
+        groundNode.transform.DOScaleY(0.3f, 3f);
+        socialNode.transform.DOScale(new Vector3(4f, 4f, 4f), 3f);
+        socialNode.transform.DOLocalMoveY(-130f, 3f);
+        yield return new WaitForSeconds(4f);
+        endShow(true);
+    }
+
+    IEnumerator chooseStartRoute() {
+        yield return new WaitForSeconds(0.5f);
+        // pauseGame(1) here is paired with pauseGame(-1) in the button listener.
+        pauseGame(1);
+        GameObject gameObject = tools.setAObject(tools.loadPrefab("chooseRoute"), this.transform, new Vector2(0f, 0f));
+        List<int> list = new List<int>();
+        for (int i = 0; i < 10; i++)
+        {
+            list.Add(i);
+        }
+        list = tools.RandomSortList(list);
+        // Only the first three entries of the shuffled 0..9 list are used, so three distinct
+        // routes are offered and never the same one twice.
+        for (int j = 0; j < 3; j++)
+        {
+            GameObject gameObject2 = tools.setAObject(tools.loadPrefab("startRoute"), gameObject.transform, new Vector2(-390 + 390 * j, -10f));
+            string text2 = "";
+            int num = 0;
+            int[] array = new int[2];
+            // The list holds 0..9 only, so case 10 is never selected by this loop.
+            switch (list[j])
+            {
+                              case 0:
+                    text2 = "狂战士路线";
+                    num = 37;
+                    array[0] = 5;
+                    array[1] = 24;
+                    break;
+                case 1:
+                    text2 = "水果路线";
+                    num = 12;
+                    array[0] = 3006;
+                    array[1] = 3003;
+                    break;
+                case 2:
+                    text2 = "蔬菜路线";
+                    num = 1;
+                    array[0] = 54;
+                    array[1] = 2002;
+                    break;
+                case 3:
+                    text2 = "连击路线";
+                    num = 25;
+                    array[0] = 3008;
+                    array[1] = 44;
+                    break;
+                case 4:
+                    text2 = "球类路线";
+                    num = 0;
+                    array[0] = 71;
+                    array[1] = 1002;
+                    break;
+                case 5:
+                    text2 = "玩具路线";
+                    num = 11;
+                    array[0] = 4004;
+                    array[1] = 4005;
+                    break;
+                case 6:
+                    text2 = "动物路线";
+                    num = 48;
+                    array[0] = 5000;
+                    array[1] = 5005;
+                    break;
+                case 7:
+                    text2 = "垃圾食品路线";
+                    num = 13;
+                    array[0] = 6003;
+                    array[1] = 6006;
+                    break;
+                case 8:
+                    text2 = "重击路线";
+                    num = 8;
+                    array[0] = 49;
+                    array[1] = 3012;
+                    break;
+                case 9:
+                    text2 = "幸运儿路线";
+                    num = 26;
+                    array[0] = 78;
+                    array[1] = 35;
+                    break;
+                case 10:
+                    text2 = "盾击路线";
+                    num = 9;
+                    array[0] = 41;
+                    array[1] = 3002;
+                    break;
+            }
+            gameObject2.transform.Find("title").GetComponent<Text>().text = text2;
+            GameObject gameObject3 = tools.setAObject(tools.loadPrefab("skill"), gameObject2.transform, new Vector2(0f, 80f));
+            gameObject3.GetComponent<skill>().initSkill(tools.skillConfig[num], this);
+            gameObject3.transform.localScale = new Vector2(0.85f, 0.85f);
+            GameObject[] array2 = new GameObject[2];
+            for (int i2 = 0; i2 < 2; i2++)
+            {
+                array2[i2] = tools.setAObject(tools.loadPrefab("card"), gameObject2.transform, new Vector2(-82 + 164 * i2, -125f));
+                array2[i2].GetComponent<card>().initCard(tools.cardConfig[array[i2]], this, -1f);
+                array2[i2].transform.localScale = new Vector2(0.8f, 0.8f);
+            }
+            // The lambda captures array, num, array2 and gameObject3 from this iteration of j, so
+            // each button grants its own route's two cards and skill.
+            gameObject2.transform.Find("go").GetComponent<Button>().onClick.AddListener(delegate
+            {
+                // Cards are copied from the config entry before adding, so the config template
+                // itself is not handed to the pack.
+                addCard(0, (card)tools.CopyOjbect(tools.cardConfig[array[0]].copy()), (Vector2)array2[0].transform.position, false);
+                addCard(0, (card)tools.CopyOjbect(tools.cardConfig[array[1]].copy()), (Vector2)array2[1].transform.position, false);
+                addSkill(tools.skillConfig[num], (Vector2)gameObject3.transform.position, false);
+                // pickCardOver must run before pauseGame(-1) so the road's enemy list and fight
+                // deck exist when play resumes.
+                pickCardOver();
+                pauseGame(-1);
+                step2.SetActive(true);
+                // Destroying the chooser removes all three route panels together with their
+                // buttons, so only one route can be taken.
+                Destroy(gameObject);
+            });
+        }
+        // The guide step runs after all three route panels exist, so it can point at them.
+        if(guideStep == 2) {
+            tools.goGuide(26);
+        }
+        yield break;
+        // Local function captured by the route button listener; it runs only after a route is
+        // picked, not when the coroutine starts.
+        void pickCardOver()
+        {
+            // Entry 999 is added wherever a fixed common enemy is placed, the others come from the
+            // pre-shuffled random pools.
+            List<int> enemyThisRoad = new List<int>();
+            // enemyThisRoad is left empty for a streetNum or roadNum not listed here, while
+            // enemyNum keeps its earlier value, and createEnemy then indexes past the end.
+            switch (streetNum)
+            {
+                case 1:
+                    switch (roadNum)
+                    {
+                        case 1:
+                            enemyNum = 1;
+                          
+                            enemyThisRoad.Add(999);
+                            break;
+                        case 2:
+                            enemyNum = 1;
+                           
+                            // randCommonNow advances after each draw, so every road consumes the
+                            // next unused common enemy; the pool must hold enough entries for all
+                            // roads drawn from it.
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            break;
+                        case 3:
+                            enemyNum = 2;
+                            enemyThisRoad.Add(999);
+                            enemyThisRoad.Add(999);
+                            break;
+                        case 4:
+                            enemyNum = 2;
+                            enemyThisRoad.Add(999);
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                           randCommonNow++;
+                            break;
+                        case 5:
+                            // The boss is placed in the middle: with stepBossCommon 3, one 999
+                            // goes before it and two after, giving four enemies.
+                            enemyNum = 1 + stepBossCommon;
+                            // (int)(stepBossCommon / 2f) rounds down, so an odd count puts the
+                            // extra 999 after the boss.
+                            for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
+                            {
+                                enemyThisRoad.Add(999);
+                            }
+                            // randBossNow advances once per boss road, so each street's boss road
+                            // takes the next boss in randBossEnemyArray.
+                            enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
+                            for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f) ); i++)
+                            {
+                                enemyThisRoad.Add(999);
+                            }
+                            
+                            randBossNow++;
+                            
+                          
+
+
+                            break;
+
+
+
+                    }
+                    break;
+                case 2:
+                    switch (roadNum)
+                    {
+                        case 1:
+                            enemyNum = 1;
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                           randCommonNow++;
+                            break;
+                        case 2:
+                            enemyNum = 2;
+                            enemyThisRoad.Add(999);
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                           randCommonNow++;
+                            break;
+                        case 3:
+                            enemyNum = 3;
+                            enemyThisRoad.Add(999);
+                            // In this case randCommonNow is increased only after the trailing 999
+                            // is added, which leaves the same single draw as in the other cases.
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                          
+                            enemyThisRoad.Add(999);
+                            randCommonNow++;
+                            break;
+                        case 4:
+                            enemyNum = 2;
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            // Two draws in a row, each followed by its own increment, so the two
+                            // common enemies are different entries of the pool.
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            break;
+                        case 5:
+                            enemyNum = 1 + stepBossCommon;
+                            for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
+                            {
+                                enemyThisRoad.Add(999);
+                            }
+                            enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
+                            for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f)); i++)
+                            {
+                                enemyThisRoad.Add(999);
+                            }
+
+                            randBossNow++;
+
+
+
+
+                            break;
+
+                    }
+                    break;
+                case 3:
+                    switch (roadNum)
+                    {
+                        case 1:
+                            enemyNum = 2;
+                            enemyThisRoad.Add(999);
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            break;
+                        case 2:
+                            enemyNum = 3;
+                            enemyThisRoad.Add(999);
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            enemyThisRoad.Add(999);
+                            break;
+                        case 3:
+                            enemyNum = 2;
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            break;
+                        case 4:
+                            enemyNum = 3;
+                            enemyThisRoad.Add(999);
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                            randCommonNow++;
+                            break;
+                        case 5:
+                            enemyNum = 1 + stepBossCommon;
+                            for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
+                            {
+                                enemyThisRoad.Add(999);
+                            }
+                            enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
+                            for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f)); i++)
+                            {
+                                enemyThisRoad.Add(999);
+                            }
+
+                            randBossNow++;
+
+
+
+
+                            break;
+
+                    }
+                    break;
+
+            }
+            
+            
+            playerNow.changeWalkState(true);
+            
+            playerNode.transform.Find("bloodBar").gameObject.SetActive(true);
+            playerNode.transform.DOLocalMoveX(450f, runTime);
+            saveBattleMessage();
+
+            // The fight deck is built from copies of the good and bad packs, so using cards during
+            // the fight does not change the owned packs.
+            List<card> list2 = new List<card>();
+            for (int k = 0; k < goodPackNow.Count; k++)
+            {
+                list2.Add(goodPackNow[k].copy());
+            }
+            for (int l = 0; l < badPackNow.Count; l++)
+            {
+                list2.Add(badPackNow[l].copy());
+            }
+
+            fightPack = tools.RandomSortList(list2);
+            // target starts at the last enemy index, which is the last one spawned by createEnemy.
+            target = enemyNum - 1;
+            StartCoroutine(createEnemy());
+
+            IEnumerator createEnemy()
+            {
+               
+               
+                for (int m = 0; m < enemyNum; m++)
+                {
+                   
+                    // Each enemy waits 0.5 s before it spawns, so three enemies appear over 1.5 s.
+                    yield return new WaitForSeconds(0.5f);
+                    // enemyThisRoad must hold at least enemyNum entries, as every case above
+                    // ensures.
+                    addEnemy(enemyThisRoad[m], m);
+
+                }
+            }
+
+            
+
+        }
+
+
+    }
+
+    IEnumerator delayEndFight()
+    {
+        // Waits 1 s before setFight(false) so the end of the fight can play first.
+        yield return new WaitForSeconds(1f);
+        setFight(false);
+    }
+
+    private void addRandomGoodsCard()
+    {
+        // Picks a random id from randGoodsPool; Random.Range with int bounds excludes the upper
+        // bound, so every index is valid for a non-empty pool.
+        card newCard = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
+        // The card starts at a random spot up to 400 px left or right and 200 px above or below
+        // the screen centre.
+        addCard(0, newCard, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)), true);
+    }
+
+    private void showNailTitle()
+    {
+        otherTitle.text = "你给这件物品……钉上了钉子？";
+        otherButton.gameObject.SetActive(true);
+    }
+
+    private void showNetbarTitle()
+    {
+        otherTitle.text = "打了几局游戏，胜率100%，似乎忘记了一些烦恼";
+        otherButton.gameObject.SetActive(true);
+    }
+
+    private void showShopTitle()
+    {
+        otherTitle.text = "好像买到了不错的东西";
+        otherButton.gameObject.SetActive(true);
+    }
+
+    private void showSchoolTitle()
+    {
+        otherTitle.text = "虽然不情愿，但学点东西总是好的";
+        otherButton.gameObject.SetActive(true);
+    }
+
+    private void getCaught()
+    {
+        catchState = true;
+        playerNow.state = -1;
+        playerNow.moveState = false;
+        playerNow.transform.DOLocalRotate(new Vector3(0f, 0f, 90f), 0.1f);
+        playerNow.changeWalkState(false);
+        nextCardNode.SetActive(false);
+        changeTargetButton.SetActive(false);
+        energyBarNode.SetActive(false);
+        titleTipsNode.SetActive(false);
+        cardsNode.SetActive(false);
+        topNode.SetActive(false);
+        playerNow.bloodBarNode.SetActive(false);
+        playerNow.ignoreNode.SetActive(false);
+        // Loops up to enemyNum, so enemyNow must already hold that many enemies when the player is
+        // caught.
+        for (int i = 0; i < enemyNum; i++)
+        {
+            enemyNow[i].changeWalkState(false);
+            // All enemies get face sprite "11" while the player gets "-1", the same face used in
+            // the winning ending's fall.
+            enemyNow[i].transform.Find("player/face").GetComponent<Image>().sprite = tools.faceImage.GetSprite("11");
+            enemyNow[i].showTalk(37, 2f,i);
+        }
+        playerNow.transform.Find("player/face").GetComponent<Image>().sprite = tools.faceImage.GetSprite("-1");
+        tools.playAudio("loss", false, 1f);
+        // Calls setBuildingMoveState with 1 when the player is caught.
+        setBuildingMoveState(1);
+        // The loss screen opens 2 s later so the fall and the enemies' lines can be seen first.
+        StartCoroutine(delayCaughtEnd());
+    }
+
+    IEnumerator delayCaughtEnd()
+    {
+        yield return new WaitForSeconds(2f);
+        endShow(false);
+    }
+
+    private void addRandomBuffSkill()
+    {
+        // The skill appears at a random point inside the same 800 by 400 px box round the screen
+        // centre as random goods cards.
+        addSkill(randomASkill(), new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)), true);
+        buffSkillCant.SetActive(true);
+        // Disables buff button 3 right after its skill is given, so that buff grants one skill
+        // each time it is enabled.
+        buffButton[3].interactable = false;
+    }
+
+    public bool firstState = true;
+    public int[] handCost = new int[4];
+    public int[] shortFactorChange1 = new int[4];
+    public int[] shortFactorChange2 = new int[4];
+    public int[] shortEnergyChange = new int[4];
+    public int[] trueDamageFactor = new int[4];
+    public int[] trueArmorFactor = new int[4];
+    public int longEnergyDouble = 1;
+    public int armorDouble = 1;
+    public int badCostDouble = 1;
+    public int damageDouble = 1;
+    public int getDamageDouble = 1;
+    public int fruitTimeDouble = 1;
+    public int vegetableArmorDouble = 1;
+    public int ballDamageDouble = 1;
+
+    public float playerMoveSpeed = -7f;//玩家移动速度
+    public float playerEnergySpeed = 2f;
+    public float flyTime = 0.75f;
+    public int waterBarRecoverRatio = 25;
+    public int gymCost = 100;
+    public int netbarCost = 200;
+    public int missionRewardCoin = 100;
+    public int schoolCost = 300;
+
+    public int chooseCardNum = 3;//每回合结束后可拿几张卡
+    public int cardPriceBase = 100;
+    public int skillPriceBase = 400;
+
+    private bool[] touchPlayer = new bool[2];
+    private bool[] touchWall = new bool[2];
+    public float energyMoveSpeed = 1f;
+    public float speedMoveSpeed = 1f;
+
+  
+}
