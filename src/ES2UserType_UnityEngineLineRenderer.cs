@@ -45,11 +45,11 @@ public class ES2UserType_UnityEngineLineRenderer : ES2Type
 		writer.Write(instance.probeAnchor);
 		writer.Write(instance.shadowCastingMode);
 		writer.Write(instance.lightProbeUsage);
-        // GetPositions fills the array and returns the count. What gets written is whatever the
-        // Int32 overload of writer.Write stores, and Read then reads it back with
+        // GetPositions fills the array; the array is written, as Read takes it back with
         // ReadArray<Vector3>.
         Vector3[] posArray = new Vector3[instance.positionCount];
-        writer.Write(instance.GetPositions(posArray));
+        instance.GetPositions(posArray);
+        writer.Write(posArray);
     }
 
     /// <summary>

@@ -37,6 +37,9 @@ public class Tools : MonoBehaviour
     public int[] randBossEnemyPool;
     public int[] randSkillPool;
 
+    // Building ids offered after a road beside 1, 2, 3 and 5: rest, event and shop.
+    public int[] configI = { -1, 0, 4 };
+
     //图集
     public SpriteAtlas cardImage;
     public SpriteAtlas buildImage;
@@ -108,7 +111,7 @@ public class Tools : MonoBehaviour
     }
 
     //开始播放某音频
-    public AudioSource playAudio(String key, bool isBgm, float volume)
+    public AudioSource playAudio(String key, bool isBgm = false, float volume = 1)
     {
         // Every call adds a new AudioSource. Sound effects remove themselves once the clip length
         // has passed, while looping music stays until the caller destroys the returned source.
@@ -133,6 +136,18 @@ public class Tools : MonoBehaviour
         au.Play();
 
         return au;
+    }
+
+    // A sprite from the atlas of an image folder.
+    public Sprite loadImage(string folder, string name)
+    {
+        return (Resources.Load("image/" + folder + "/" + folder) as SpriteAtlas).GetSprite(name);
+    }
+
+    //随机数组
+    public int[] RandomSortArray(int[] array)
+    {
+        return RandomSortList(new List<int>(array)).ToArray();
     }
 
     //加载预制体

@@ -43,7 +43,7 @@ public class card:MonoBehaviour
     /// st becomes stateTimeBase. dept2 is set from c.dept, not c.dept2. useCostBase and useEffect
     /// are not copied here.
     /// </summary>
-    public void initCard(card c,mainGame m,float st)
+    public void initCard(card c,mainGame m,float st = 0)
     {
         mg = m;
         this.image = c.image;

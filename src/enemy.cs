@@ -92,6 +92,7 @@ public class enemy : player
         this.goods = ee.goods;
         this.effect = ee.effect;
         this.index = ind;
+        this.id = ee.id;
         playerName = ee.playerName;
         this.skillDes = ee.skillDes;
         attackText.text = this.attr.attackBase.ToString();

@@ -1027,8 +1027,8 @@ public partial class mainGame : MonoBehaviour
                 playerNow.changeBlood(1, skillEnd50PRecover, -1);
             }
         }
-        // Street 3, road 5 is the last stage. The battle UI is hidden and scene 3 loads after 10
-        // s. Any other stage loads scene 2 after 4 s.
+        // Street 3, road 5 is the last stage. The battle UI is hidden and the win ending starts
+        // after 10 s. Any other stage stops the battle and opens the building choice after 4 s.
         if (streetNum == 3 && roadNum == 5)
         {
             battleState = false;
@@ -1050,16 +1050,17 @@ public partial class mainGame : MonoBehaviour
             IEnumerator wait()
             {
                 yield return new WaitForSeconds(10);
-                SceneSys.loadScene(3);
+                StartCoroutine(winEndingShow());
             }
         }
         else
         {
+            startState = false;
             StartCoroutine(wait2());
             IEnumerator wait2()
             {
                 yield return new WaitForSeconds(4);
-                SceneSys.loadScene(2);
+                lastUp();
             }
         }
     }

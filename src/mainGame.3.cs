@@ -2,8 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using RengeGames.HealthBars;
-using KoganeUnityLib;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
 using System.Linq;
@@ -13,6 +11,10 @@ using System.Security.Cryptography;
 
 public partial class mainGame : MonoBehaviour
 {
+    // Where new cards and skills fly to, and the bag's card count.
+    public GameObject bagIcon, bagNum, skillIcon;
+    int bagNowNum => goodPackNow.Count + badPackNow.Count;
+
     //进入下一关流程
     public void endShow(bool win)
     {
@@ -39,7 +41,7 @@ public partial class mainGame : MonoBehaviour
             // Cards are laid out left to right in 120-unit steps, starting at -540, at 0.6 scale.
             GameObject sub2 = tools.setAObject(tools.loadPrefab("card"), endNodeGoods.transform, new Vector2(-540 + 120 * i, 0));
             sub2.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
-            sub2.GetComponent<Scripts.GameObject.card>().initCard(goodPackNow[i], this, -1);
+            sub2.GetComponent<card>().initCard(goodPackNow[i], this, -1);
         }
         for(int i=0;i<skillPack.Count;i++)
         {
@@ -84,90 +86,7 @@ public partial class mainGame : MonoBehaviour
         haveSaveData = false;
         ES3.Save("haveSaveData", false, settings);
 
-        IEnumerator ShowNext()
-        {
-            yield return new WaitForSeconds(0.1f);
-            // The boss battle object is found by its instantiated clone name. Its children are
-            // destroyed before the root.
-            GameObject ss = transform.Find("bossBattle(Clone)").gameObject;
-            foreach (Transform child in ss.transform)
-            {
-                GameObject.Destroy(child.gameObject);
-            }
-            GameObject.Destroy(ss);
-            clearMapEffect();
-            // These waits set the pacing: the map effect clears, 0.5 s later the panel plays its
-            // close animation, and the next step starts 1.2 s after that.
-            yield return new WaitForSeconds(0.5f);
-            endNode.GetComponent<Animator>().Play("Close");
-            yield return new WaitForSeconds(1.2f);
-            if (!win)
-            {
-                endMissionLose();
-            }
-            else
-            {
-                // A free random skill is granted only on the street right after skillGetStreetNum.
-                if (streetNum == skillGetStreetNum + 1)
-                {
-                    skill s = randomASkill();
-                    addSkill(s, new Vector2(Screen.width / 2, Screen.height / 2), false);
-                }
-                // Reaching the street after saveFourNum opens the reset node instead of the next
-                // map.
-                if (streetNum == saveFourNum + 1)
-                {
-                    showResetNode();
-                }
-                else
-                {
-                    // The tutorial branch runs unless the relic street's map data exists and
-                    // streetNum >= relicStreetNum - 1, or the "noTutorial" key is set.
-                    if (((ES3.KeyExists("mapData" + relicStreetNum, settings) && streetNum >= relicStreetNum - 1) || ES3.KeyExists("noTutorial", settings)) == false)
-                    {
-                        // streetNum is reset to 0 and the "tutorial" key is written before preInit
-                        // reads it back. So tuJi is "yes" here whenever the save succeeded.
-                        streetNum = 0;
-                        ES3.Save("tutorial","yes", settings);
-                        hideSaveExit();
-                        tools.playAudio("refresh", false, 1);
-                        tools.setAObject(tools.loadPrefab("mapNodeTuJiao"), mapNow.GetComponent<mapManager>().mapNodeNode.transform, new Vector2(0, -645));
-                        string tuJi;
-                        if (ES3.KeyExists("tutorial", settings))
-                        {
-                            tuJi = ES3.Load<string>("tutorial", settings);
-                        }
-                        else
-                        {
-                            tuJi = "";
-                        }
-                        mapNow.GetComponent<mapManager>().preInit(true, tuJi);
-                    }
-                    else
-                    {
-                        IEnumerator delayShow()
-                        {
-                            yield return new WaitForSeconds(0.5f);
-                            // The blood counter blinks only when skillGetStreetNum is non-zero.
-                            if (skillGetStreetNum != 0)
-                            {
-                                mainBloodNum.GetComponent<blink>().blinkStart();
-                            }
-                            yield return new WaitForSeconds(1f);
-                            tools.playAudio("refresh", false, 1);
-                            mapNow.GetComponent<mapManager>().init();
-                            showSaveExit();
-                        }
-
-                        StartCoroutine(delayShow());
-                    }
-                }
-            }
-            // The panel is deactivated right after the next step is scheduled. delayShow keeps
-            // running because it runs on this component, not on endNode.
-            endNode.SetActive(false);
-        }
-        StartCoroutine(ShowNext());
+        StartCoroutine(fadeInEndNode(win));
     }
 
     //打开商店
@@ -182,6 +101,7 @@ public partial class mainGame : MonoBehaviour
         GameObject[] cardNode = new GameObject[6];
         GameObject jiantou = tools.setAObject(tools.loadPrefab("twoSide"), shopNode.transform, new Vector2(-75, 0));
         jiantou.SetActive(false);
+        shopState shop = new shopState { game = this, cardNode = cardNode, jiantou = jiantou, shopNode = shopNode, callback = callback };
         for (int i = 0; i < 6; ++i)
         {
             // Per-iteration copies are taken so each click handler captures its own slot index.
@@ -192,7 +112,7 @@ public partial class mainGame : MonoBehaviour
             card c = randomCards(1, new int[] { 40, 10 })[0];
             GameObject priceNode = tools.setAObject(tools.loadPrefab("price"), shopNode.transform.Find("items"), new Vector2(-210 + 200 * (ii % 3), -270 * (ii / 3)));
             priceNode.transform.localScale = new Vector3(0.9f, 0.9f, 0.9f);
-            cardNode[ii].GetComponent<Scripts.GameObject.card>().initCard(c, this, 0);
+            cardNode[ii].GetComponent<card>().initCard(c, this, 0);
             // The price multiplier depends on quality: 0 → 1, 1 → 1.5, 2 → 2. Any other quality
             // keeps 1.
             float upRatio = 1;
@@ -213,105 +133,15 @@ public partial class mainGame : MonoBehaviour
             // 100, jitter +5 and quality 1: (105 * 1.5) = 157.5, truncated to 157.
             int cardPriceNum = (int)((cardPriceBase + UnityEngine.Random.Range(-10, 11)) * upRatio);
             priceNode.transform.Find("num").GetComponent<Text>().text = cardPriceNum.ToString();
-            int ind = ii;
-
             Transform ecn = shopNode.transform.Find("exchange");
-            Vector3 nodeV = cardNode[ii].transform.position;
             // One slot per good card is sized from the pack count at open time. Exchange cards are
             // rebuilt on every click from the current goodPackNow.
-            GameObject[] exchangeNode = new GameObject[goodPackNow.Count];
-            cardNode[ii].GetComponent<Button>().onClick.AddListener(() =>
-            {
-
-                void closeExchange()
-                {
-                    tools.playAudio("click", false, 1);
-                    jiantou.SetActive(false);
-                    foreach (Transform child in ecn)
-                    {
-                        GameObject.Destroy(child.gameObject);
-                    }
-                }
-                // Any exchange row from a previous click is cleared before deciding what this
-                // click does.
-                foreach (Transform child in ecn)
-                {
-                    GameObject.Destroy(child.gameObject);
-                }
-                // mPos holds the slot whose exchange row is open. Clicking the same slot again
-                // sets it to -1, which ends the wait in closeShow and closes the row.
-                if (ind == mPos)
-                {
-                    mPos = -1;
-                }
-                else
-                {
-                    mPos = ind;
-                    for (int k = 0; k < goodPackNow.Count; ++k)
-                    {
-                        // Exchange cards start 200 units apart from x = 220. They are placed at
-                        // the clicked card's height, relative to the screen centre.
-                        exchangeNode[k] = tools.setAObject(tools.loadPrefab("card"), ecn, new Vector2(220 + 200 * k, nodeV.y - Screen.height / 2));
-                        int index = k;
-                        exchangeNode[k].transform.localScale = new Vector2(0.9f, 0.9f);
-                        exchangeNode[k].GetComponent<Scripts.GameObject.card>().initCard(goodPackNow[k], this, -1);
-
-                        exchangeNode[k].GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
-                        {
-                            tools.playAudio("shopcoin", false, 1);
-                            // Buying is a swap, not a coin payment here: the shop card goes into
-                            // the good pack and the chosen good card at index is removed.
-                            addCard(0, c, cardNode[ind].transform.position, false);
-                            removeACard(goodPackNow, index);
-                            GameObject.Destroy(priceNode);
-                            GameObject.Destroy(cardNode[ind]);
-                            closeExchange();
-                        }));
-                    }
-                    // The arrow is hidden and re-shown after 0.2 s so its DOTween animation
-                    // restarts each time a row opens.
-                    jiantou.SetActive(false);
-                    IEnumerator delayShow()
-                    {
-                        yield return new WaitForSeconds(0.2f);
-                        jiantou.SetActive(true);
-                        jiantou.GetComponent<DOTweenAnimation>().DORestart();
-                    }
-                    StartCoroutine(delayShow());
-                    // Once the row has slid to the card's height, a watcher closes it as soon as
-                    // mPos drops below 0.
-                    ecn.DOMove(new Vector3(ecn.position.x, nodeV.y, ecn.position.z), 0.5f).onComplete = () =>
-                    {
-
-                        StartCoroutine(closeShow());
-                    };
-                }
-            });
-        }
-        IEnumerator closeShow()
-        {
-            // This polls each frame until a second click on the same slot clears mPos.
-            yield return new WaitUntil(() => mPos < 0);
-            closeExchange();
-        }
-        void closeExchange()
-        {
-            jiantou.SetActive(false);
-            Transform ecn = shopNode.transform.Find("exchange");
-            foreach (Transform child in ecn)
-            {
-                GameObject.Destroy(child.gameObject);
-            }
+            shopGoods goods = new shopGoods { shop = shop, ecn = ecn, ind = ii, exchangeNode = new GameObject[goodPackNow.Count], cardPriceNum = cardPriceNum, priceNode = priceNode, c = c, nodeV = cardNode[ii].transform.position };
+            cardNode[ii].GetComponent<Button>().onClick.AddListener(goods.select);
         }
         // Closing the shop restores the text colour and destroys every shop child, including any
         // open exchange row, before the callback runs.
-        shopNode.transform.Find("close").GetComponent<Button>().onClick.AddListener(() =>
-        {
-            tools.playAudio("click", false, 1);
-            changeTextColor(false);
-            GameObject.Destroy(shopNode);
-            callback();
-        });
+        shopNode.transform.Find("close").GetComponent<Button>().onClick.AddListener(shop.close);
     }
 
     //随机生成一个技能
@@ -391,7 +221,7 @@ public partial class mainGame : MonoBehaviour
             {
                 // The y offset centres the rows inside the content. Column x is -210 or 210,
                 // chosen by i % 2.
-                tools.setAObject(tools.loadPrefab("skill"), showNode.transform.Find("scroll/view/content"), new Vector2(-210 + 420 * (i % 2), -20 + 120 * ((skillPack.Count - 1) / 2) / 2 - 120 * (i / 2))).GetComponent<Scripts.GameObject.skill>().initSkill(skillPack[i], this);
+                tools.setAObject(tools.loadPrefab("skill"), showNode.transform.Find("scroll/view/content"), new Vector2(-210 + 420 * (i % 2), -20 + 120 * ((skillPack.Count - 1) / 2) / 2 - 120 * (i / 2))).GetComponent<skill>().initSkill(skillPack[i], this);
             }
             showNode.transform.Find("close").gameObject.SetActive(true);
             showNode.transform.Find("close").GetComponent<Button>().onClick.AddListener(() =>
@@ -406,7 +236,6 @@ public partial class mainGame : MonoBehaviour
     }
 
     //展示牌堆
-    public delegate void showNext();
     /// <summary>
     /// showType chooses the list: 0 = goods then worries, 1 = goods, 2 = worries. handleType
     /// chooses the action: 0 = view, 1 = remove one, 2 = upgrade one.
@@ -506,7 +335,7 @@ public partial class mainGame : MonoBehaviour
                 // used by the click handlers.
                 GameObject sub = tools.setAObject(tools.loadPrefab("card"), showNode.transform.Find("scroll/view/content"), new Vector2(-330 + 165 * (j % 5), -5 + 200 * ((cnt - 1) / 5) / 2 - 200 * (j / 5)));
                 sub.transform.localScale = new Vector2(0.8f, 0.8f);
-                sub.GetComponent<Scripts.GameObject.card>().initCard(showList[i], this);
+                sub.GetComponent<card>().initCard(showList[i], this);
                 j++;
                 // ind is the index in showList, not the grid position, so skipped upgraded cards
                 // do not shift it.
@@ -553,7 +382,7 @@ public partial class mainGame : MonoBehaviour
                         case 2:
                             GameObject upNode = tools.setAObject(tools.loadPrefab("upgrade"), this.transform, new Vector2(0, 0));
                             GameObject oriCardNode = tools.setAObject(tools.loadPrefab("card"), upNode.transform, new Vector2(-300, 0));
-                            oriCardNode.GetComponent<Scripts.GameObject.card>().initCard(goodPackNow[ind], this);
+                            oriCardNode.GetComponent<card>().initCard(goodPackNow[ind], this);
                             oriCardNode.transform.localScale = new Vector2(1.5f, 1.5f);
                             GameObject newCardNode = tools.setAObject(tools.loadPrefab("card"), upNode.transform, new Vector2(300, 0));
                             newCardNode.transform.localScale = new Vector2(1.5f, 1.5f);
@@ -561,7 +390,7 @@ public partial class mainGame : MonoBehaviour
                             // the real card untouched.
                             card newC = (card)tools.CopyOjbect(goodPackNow[ind].copy());
                             newC.haveUp = true;
-                            newCardNode.GetComponent<Scripts.GameObject.card>().initCard(newC, this);
+                            newCardNode.GetComponent<card>().initCard(newC, this);
                             upNode.transform.Find("yes").GetComponent<Button>().onClick.AddListener(() =>
                             {
                                 tools.playAudio("upgrade", false, 1);
@@ -591,94 +420,12 @@ public partial class mainGame : MonoBehaviour
     {
         tools.playAudio("click", false, 1);
         GameObject showNode = tools.setAObject(tools.loadPrefab("showAll"), transform, new Vector2(0, 0));
-        // The gallery pages by unlock level in steps of 7, from 7 up to 28. Each page shows every
-        // card whose unlock is at or below the current limit.
-        int maxUnlock = 7;
-        int showType = 0;
-        void changeList()
-        {
-            List<card> showList = new List<card>();
-            switch (showType)
-            {
-                case 0:
-                    showList.AddRange(goodPackNow);
-                    showList.AddRange(badPackNow);
-                    break;
-                case 1:
-                    showList = goodPackNow;
-                    break;
-                case 2:
-                    showList = badPackNow;
-                    break;
-            }
-            int j = 0;
-            int cnt = 0;
-            for (int i = 0; i < showList.Count; ++i)
-            {
-                if (showList[i].unlock <= maxUnlock)
-                {
-                    cnt++;
-                }
-            }
-            // The empty-state picture is toggled before the content is cleared. Being a child of
-            // content, it is also caught by the destroy loop that follows.
-            if (cnt > 0)
-            {
-                showNode.transform.Find("scroll/view/content/NullPic").gameObject.SetActive(false);
-            }
-            else
-            {
-                showNode.transform.Find("scroll/view/content/NullPic").gameObject.SetActive(true);
-            }
-            foreach (Transform child in showNode.transform.Find("scroll/view/content"))
-            {
-                GameObject.Destroy(child.gameObject);
-            }
-            // The height and grid match showAllCard: five per row, 200 units per row.
-            showNode.transform.Find("scroll/view/content").GetComponent<RectTransform>().sizeDelta = new Vector2(0, 20 + 200 * ((cnt - 1) / 5 + 1));
-            for (int i = 0; i < showList.Count; ++i)
-            {
-                if (showList[i].unlock <= maxUnlock)
-                {
-                    GameObject sub = tools.setAObject(tools.loadPrefab("card"), showNode.transform.Find("scroll/view/content"), new Vector2(-330 + 165 * (j % 5), -5 + 200 * ((cnt - 1) / 5) / 2 - 200 * (j / 5)));
-                    sub.transform.localScale = new Vector2(0.8f, 0.8f);
-                    sub.GetComponent<Scripts.GameObject.card>().initCard(showList[i], this);
-                    j++;
-                }
-            }
-        }
-        changeList();
-        showNode.transform.Find("tag1").GetComponent<Button>().onClick.AddListener(() =>
-        {
-            tools.playAudio("click", false, 1);
-            maxUnlock += 7;
-            // "Next" is disabled once the limit reaches 28 and "previous" once it is back to 7.
-            // Each press re-enables the opposite button.
-            if (maxUnlock >= 28)
-            {
-                showNode.transform.Find("tag1").GetComponent<Button>().interactable = false;
-            }
-            showNode.transform.Find("tag2").GetComponent<Button>().interactable = true;
-            changeList();
-        });
-        showNode.transform.Find("tag2").GetComponent<Button>().onClick.AddListener(() =>
-        {
-            tools.playAudio("click", false, 1);
-            maxUnlock -= 7;
-            if (maxUnlock <= 7)
-            {
-                showNode.transform.Find("tag2").GetComponent<Button>().interactable = false;
-            }
-            showNode.transform.Find("tag1").GetComponent<Button>().interactable = true;
-            changeList();
-        });
-        showNode.transform.Find("close").gameObject.SetActive(true);
-        showNode.transform.Find("close").GetComponent<Button>().onClick.AddListener(() =>
-        {
-            Destroy(showNode);
-            // haveWindow is cleared here, although this method never sets it.
-            haveWindow = false;
-        });
+        // The handbook groups entries by unlock level, up to 28, and opens on the goods tab.
+        bookState book = new bookState { game = this, showType = 0, showNode = showNode, maxUnlock = 28 };
+        book.showGoods();
+        showNode.transform.Find("tag1").GetComponent<Button>().onClick.AddListener(book.selectGoodsTag);
+        showNode.transform.Find("tag2").GetComponent<Button>().onClick.AddListener(book.selectSkillsTag);
+        showNode.transform.Find("close").GetComponent<Button>().onClick.AddListener(book.close);
     }
 
     //升级一个card
@@ -689,7 +436,7 @@ public partial class mainGame : MonoBehaviour
         GameObject subNode = tools.setAObject(tools.loadPrefab("card"), transform, new Vector2(0, 0));
         // The effect card appears at a random point within ±400 by ±200 of the screen centre.
         subNode.transform.position = new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2));
-        subNode.GetComponent<Scripts.GameObject.card>().initCard(c, this);
+        subNode.GetComponent<card>().initCard(c, this);
         subNode.GetComponent<Button>().interactable = false;
         subNode.transform.localScale = new Vector3(0, 0, 0);
         IEnumerator show()
@@ -742,7 +489,7 @@ public partial class mainGame : MonoBehaviour
     }
 
     //增加一个card
-    public void addCard(int type, card c, Vector2 pos, bool wait)
+    public void addCard(int type, card c, Vector2 pos, bool wait = false)
     {
         tools.playAudio("card", false, 1);
         GameObject subNode = tools.setAObject(tools.loadPrefab("card"), transform, new Vector2(0, 0));
@@ -753,7 +500,7 @@ public partial class mainGame : MonoBehaviour
         {
             c.haveUp = true;
         }
-        subNode.GetComponent<Scripts.GameObject.card>().initCard(c, this);
+        subNode.GetComponent<card>().initCard(c, this);
         subNode.GetComponent<Button>().interactable = false;
         subNode.transform.localScale = new Vector3(0, 0, 0);
         IEnumerator show()
@@ -809,7 +556,7 @@ public partial class mainGame : MonoBehaviour
     }
 
     //增加技能
-    public void addSkill(skill s, Vector2 pos, bool wait)
+    public void addSkill(skill s, Vector2 pos, bool wait = false)
     {
         tools.playAudio("card", false, 1);
         // The skill is stored and its effect applied in the same call. The animation is only
@@ -818,7 +565,7 @@ public partial class mainGame : MonoBehaviour
         GameObject subNode = tools.setAObject(tools.loadPrefab("skill"), transform, new Vector2(0, 0));
         subNode.transform.position = pos;
         subNode.transform.localScale = new Vector2(0, 0);
-        subNode.GetComponent<Scripts.GameObject.skill>().initSkill(s, this);
+        subNode.GetComponent<skill>().initSkill(s, this);
         subNode.GetComponent<Button>().interactable = false;
         IEnumerator show()
         {
@@ -1062,9 +809,8 @@ public partial class mainGame : MonoBehaviour
     }
 
 
-    public delegate void chooseDone();
     //打开选择card
-    public void chooseACard(int num, int type, chooseDone callback, int usePos, int[] randomRatio)
+    public void chooseACard(int num, int type, chooseDone callback, int usePos, int[] randomRatio = null)
     {
         changeTextColor(true);
         GameObject chooseNode = tools.setAObject(tools.loadPrefab("chooseCard"), transform, new Vector2(0, 0));
@@ -1089,7 +835,7 @@ public partial class mainGame : MonoBehaviour
                 {
                     c.haveUp = true;
                 }
-                subNode[ii].GetComponent<Scripts.GameObject.card>().initCard(c, this);
+                subNode[ii].GetComponent<card>().initCard(c, this);
                 subNode[ii].transform.localScale = new Vector2(1.2f, 1.2f);
                 // Buttons stay disabled until the 0.3 s pop-in ends, so a card cannot be picked
                 // mid-animation.
@@ -1136,7 +882,7 @@ public partial class mainGame : MonoBehaviour
                             exchangeNode[k] = tools.setAObject(tools.loadPrefab("card"), ecn, new Vector2(220 + 200 * k, nodeV.y - Screen.height / 2));
                             int index = k;
                             exchangeNode[k].transform.localScale = new Vector2(0.9f, 0.9f);
-                            exchangeNode[k].GetComponent<Scripts.GameObject.card>().initCard(goodPackNow[k], this, -1);
+                            exchangeNode[k].GetComponent<card>().initCard(goodPackNow[k], this, -1);
                             exchangeNode[k].GetComponent<Button>().onClick.AddListener(new UnityEngine.Events.UnityAction(() =>
                             {
                                 tools.playAudio("card", false, 1);
@@ -1233,7 +979,7 @@ public partial class mainGame : MonoBehaviour
             {
                 int ii = i;
                 subNode[ii].transform.localScale = new Vector2(1.1f, 1.1f);
-                subNode[ii].GetComponent<Scripts.GameObject.skill>().initSkill(showSkill[ii], this);
+                subNode[ii].GetComponent<skill>().initSkill(showSkill[ii], this);
                 subNode[ii].GetComponent<Button>().onClick.AddListener(() =>
                 {
                     // The first pick under double-learn keeps the window open and retitles it for
@@ -1273,7 +1019,7 @@ public partial class mainGame : MonoBehaviour
         subNode.transform.localScale = new Vector2(0, 0);
         // The card is drawn from pack[ind] before RemoveAt, because the index is no longer valid
         // afterwards.
-        subNode.GetComponent<Scripts.GameObject.card>().initCard(pack[ind], this, -1);
+        subNode.GetComponent<card>().initCard(pack[ind], this, -1);
         subNode.GetComponent<Button>().interactable = false;
         IEnumerator show()
         {

@@ -105,7 +105,7 @@ public partial class mainGame : MonoBehaviour
                     {
                         pauseGame(-1);
                         tools.playAudio("click", false, 1);
-                        hc();
+                        getCaught();
                         Destroy(aks);
                     });
 
@@ -116,7 +116,7 @@ public partial class mainGame : MonoBehaviour
                     {
                         changeSpeed();
                     } while (gameTimeScale != 1);
-                    hc();
+                    getCaught();
                 }
                  }
             }
@@ -443,9 +443,9 @@ public partial class mainGame : MonoBehaviour
         });
         void turn(int enemyIndex)
         {
-            node2.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text = enemyConfig[enemyNow[enemyIndex].id].name;
-            node2.transform.Find("image/mask/image").GetComponent<UnityEngine.UI.Image>().sprite = tools.cardImage.GetSprite("character-" + enemyConfig[enemyNow[enemyIndex].id].id);
-            node2.transform.Find("des").GetComponent<UnityEngine.UI.Text>().text = enemyConfig[enemyNow[enemyIndex].id].des;
+            node2.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text = tools.enemyConfig[enemyNow[enemyIndex].id].playerName;
+            node2.transform.Find("image/mask/image").GetComponent<UnityEngine.UI.Image>().sprite = tools.cardImage.GetSprite("character-" + tools.enemyConfig[enemyNow[enemyIndex].id].id);
+            node2.transform.Find("des").GetComponent<UnityEngine.UI.Text>().text = tools.enemyConfig[enemyNow[enemyIndex].id].skillDes;
         }
     }
     /// <summary>
@@ -535,7 +535,7 @@ public partial class mainGame : MonoBehaviour
                 {
                     playAds(() =>
                     {
-                        hf();
+                        addRandomBuffSkill();
                     }, () =>
                     {
 
@@ -543,7 +543,7 @@ public partial class mainGame : MonoBehaviour
                 }//不用看广告
                 else
                 {
-                    hf();
+                    addRandomBuffSkill();
                 }
                 break;
         }

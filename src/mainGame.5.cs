@@ -35,6 +35,8 @@ public partial class mainGame : MonoBehaviour
     
 
     public int streetNum = 1;
+    public int runTime;
+    public List<int> enemyThisRoad = new List<int>();
     public List<int> randCommonEnemyArray = new List<int>();
     public List<int> randBossEnemyArray = new List<int>();
     public List<int> randEvent = new List<int>();//随机事件池
@@ -201,9 +203,9 @@ public partial class mainGame : MonoBehaviour
                 addCard(0, (card)tools.CopyOjbect(tools.cardConfig[array[0]].copy()), (Vector2)array2[0].transform.position, false);
                 addCard(0, (card)tools.CopyOjbect(tools.cardConfig[array[1]].copy()), (Vector2)array2[1].transform.position, false);
                 addSkill(tools.skillConfig[num], (Vector2)gameObject3.transform.position, false);
-                // pickCardOver must run before pauseGame(-1) so the road's enemy list and fight
+                // runPoint must run before pauseGame(-1) so the road's enemy list and fight
                 // deck exist when play resumes.
-                pickCardOver();
+                runPoint(runTime);
                 pauseGame(-1);
                 step2.SetActive(true);
                 // Destroying the chooser removes all three route panels together with their
@@ -216,228 +218,211 @@ public partial class mainGame : MonoBehaviour
             tools.goGuide(26);
         }
         yield break;
-        // Local function captured by the route button listener; it runs only after a route is
-        // picked, not when the coroutine starts.
-        void pickCardOver()
+    }
+
+    /// <summary>
+    /// Starts the road once its route is known: picks the road's enemies, walks in over runTime
+    /// seconds, saves the run, builds the fight deck and spawns the enemies.
+    /// </summary>
+    public void runPoint(int runTime)
+    {
+        // Entry 999 is added wherever a fixed common enemy is placed, the others come from the
+        // pre-shuffled random pools.
+        this.runTime = runTime;
+        enemyThisRoad = new List<int>();
+        // enemyThisRoad is left empty for a streetNum or roadNum not listed here, while
+        // enemyNum keeps its earlier value, and doSpawnEnemy then indexes past the end.
+        switch (streetNum)
         {
-            // Entry 999 is added wherever a fixed common enemy is placed, the others come from the
-            // pre-shuffled random pools.
-            List<int> enemyThisRoad = new List<int>();
-            // enemyThisRoad is left empty for a streetNum or roadNum not listed here, while
-            // enemyNum keeps its earlier value, and createEnemy then indexes past the end.
-            switch (streetNum)
-            {
-                case 1:
-                    switch (roadNum)
-                    {
-                        case 1:
-                            enemyNum = 1;
-                          
-                            enemyThisRoad.Add(999);
-                            break;
-                        case 2:
-                            enemyNum = 1;
-                           
-                            // randCommonNow advances after each draw, so every road consumes the
-                            // next unused common enemy; the pool must hold enough entries for all
-                            // roads drawn from it.
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            break;
-                        case 3:
-                            enemyNum = 2;
-                            enemyThisRoad.Add(999);
-                            enemyThisRoad.Add(999);
-                            break;
-                        case 4:
-                            enemyNum = 2;
-                            enemyThisRoad.Add(999);
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                           randCommonNow++;
-                            break;
-                        case 5:
-                            // The boss is placed in the middle: with stepBossCommon 3, one 999
-                            // goes before it and two after, giving four enemies.
-                            enemyNum = 1 + stepBossCommon;
-                            // (int)(stepBossCommon / 2f) rounds down, so an odd count puts the
-                            // extra 999 after the boss.
-                            for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
-                            {
-                                enemyThisRoad.Add(999);
-                            }
-                            // randBossNow advances once per boss road, so each street's boss road
-                            // takes the next boss in randBossEnemyArray.
-                            enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
-                            for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f) ); i++)
-                            {
-                                enemyThisRoad.Add(999);
-                            }
-                            
-                            randBossNow++;
-                            
-                          
-
-
-                            break;
-
-
-
-                    }
-                    break;
-                case 2:
-                    switch (roadNum)
-                    {
-                        case 1:
-                            enemyNum = 1;
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                           randCommonNow++;
-                            break;
-                        case 2:
-                            enemyNum = 2;
-                            enemyThisRoad.Add(999);
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                           randCommonNow++;
-                            break;
-                        case 3:
-                            enemyNum = 3;
-                            enemyThisRoad.Add(999);
-                            // In this case randCommonNow is increased only after the trailing 999
-                            // is added, which leaves the same single draw as in the other cases.
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                          
-                            enemyThisRoad.Add(999);
-                            randCommonNow++;
-                            break;
-                        case 4:
-                            enemyNum = 2;
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            // Two draws in a row, each followed by its own increment, so the two
-                            // common enemies are different entries of the pool.
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            break;
-                        case 5:
-                            enemyNum = 1 + stepBossCommon;
-                            for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
-                            {
-                                enemyThisRoad.Add(999);
-                            }
-                            enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
-                            for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f)); i++)
-                            {
-                                enemyThisRoad.Add(999);
-                            }
-
-                            randBossNow++;
-
-
-
-
-                            break;
-
-                    }
-                    break;
-                case 3:
-                    switch (roadNum)
-                    {
-                        case 1:
-                            enemyNum = 2;
-                            enemyThisRoad.Add(999);
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            break;
-                        case 2:
-                            enemyNum = 3;
-                            enemyThisRoad.Add(999);
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            enemyThisRoad.Add(999);
-                            break;
-                        case 3:
-                            enemyNum = 2;
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            break;
-                        case 4:
-                            enemyNum = 3;
-                            enemyThisRoad.Add(999);
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
-                            randCommonNow++;
-                            break;
-                        case 5:
-                            enemyNum = 1 + stepBossCommon;
-                            for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
-                            {
-                                enemyThisRoad.Add(999);
-                            }
-                            enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
-                            for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f)); i++)
-                            {
-                                enemyThisRoad.Add(999);
-                            }
-
-                            randBossNow++;
-
-
-
-
-                            break;
-
-                    }
-                    break;
-
-            }
-            
-            
-            playerNow.changeWalkState(true);
-            
-            playerNode.transform.Find("bloodBar").gameObject.SetActive(true);
-            playerNode.transform.DOLocalMoveX(450f, runTime);
-            saveBattleMessage();
-
-            // The fight deck is built from copies of the good and bad packs, so using cards during
-            // the fight does not change the owned packs.
-            List<card> list2 = new List<card>();
-            for (int k = 0; k < goodPackNow.Count; k++)
-            {
-                list2.Add(goodPackNow[k].copy());
-            }
-            for (int l = 0; l < badPackNow.Count; l++)
-            {
-                list2.Add(badPackNow[l].copy());
-            }
-
-            fightPack = tools.RandomSortList(list2);
-            // target starts at the last enemy index, which is the last one spawned by createEnemy.
-            target = enemyNum - 1;
-            StartCoroutine(createEnemy());
-
-            IEnumerator createEnemy()
-            {
-               
-               
-                for (int m = 0; m < enemyNum; m++)
+            case 1:
+                switch (roadNum)
                 {
-                   
-                    // Each enemy waits 0.5 s before it spawns, so three enemies appear over 1.5 s.
-                    yield return new WaitForSeconds(0.5f);
-                    // enemyThisRoad must hold at least enemyNum entries, as every case above
-                    // ensures.
-                    addEnemy(enemyThisRoad[m], m);
+                    case 1:
+                        enemyNum = 1;
+                      
+                        enemyThisRoad.Add(999);
+                        break;
+                    case 2:
+                        enemyNum = 1;
+                       
+                        // randCommonNow advances after each draw, so every road consumes the
+                        // next unused common enemy; the pool must hold enough entries for all
+                        // roads drawn from it.
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        break;
+                    case 3:
+                        enemyNum = 2;
+                        enemyThisRoad.Add(999);
+                        enemyThisRoad.Add(999);
+                        break;
+                    case 4:
+                        enemyNum = 2;
+                        enemyThisRoad.Add(999);
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                       randCommonNow++;
+                        break;
+                    case 5:
+                        // The boss is placed in the middle: with stepBossCommon 3, one 999
+                        // goes before it and two after, giving four enemies.
+                        enemyNum = 1 + stepBossCommon;
+                        // (int)(stepBossCommon / 2f) rounds down, so an odd count puts the
+                        // extra 999 after the boss.
+                        for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
+                        {
+                            enemyThisRoad.Add(999);
+                        }
+                        // randBossNow advances once per boss road, so each street's boss road
+                        // takes the next boss in randBossEnemyArray.
+                        enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
+                        for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f) ); i++)
+                        {
+                            enemyThisRoad.Add(999);
+                        }
+                        
+                        randBossNow++;
+                        
+                      
+
+
+                        break;
+
+
 
                 }
-            }
+                break;
+            case 2:
+                switch (roadNum)
+                {
+                    case 1:
+                        enemyNum = 1;
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                       randCommonNow++;
+                        break;
+                    case 2:
+                        enemyNum = 2;
+                        enemyThisRoad.Add(999);
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                       randCommonNow++;
+                        break;
+                    case 3:
+                        enemyNum = 3;
+                        enemyThisRoad.Add(999);
+                        // In this case randCommonNow is increased only after the trailing 999
+                        // is added, which leaves the same single draw as in the other cases.
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                      
+                        enemyThisRoad.Add(999);
+                        randCommonNow++;
+                        break;
+                    case 4:
+                        enemyNum = 2;
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        // Two draws in a row, each followed by its own increment, so the two
+                        // common enemies are different entries of the pool.
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        break;
+                    case 5:
+                        enemyNum = 1 + stepBossCommon;
+                        for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
+                        {
+                            enemyThisRoad.Add(999);
+                        }
+                        enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
+                        for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f)); i++)
+                        {
+                            enemyThisRoad.Add(999);
+                        }
 
-            
+                        randBossNow++;
+
+
+
+
+                        break;
+
+                }
+                break;
+            case 3:
+                switch (roadNum)
+                {
+                    case 1:
+                        enemyNum = 2;
+                        enemyThisRoad.Add(999);
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        break;
+                    case 2:
+                        enemyNum = 3;
+                        enemyThisRoad.Add(999);
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        enemyThisRoad.Add(999);
+                        break;
+                    case 3:
+                        enemyNum = 2;
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        break;
+                    case 4:
+                        enemyNum = 3;
+                        enemyThisRoad.Add(999);
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        enemyThisRoad.Add(randCommonEnemyArray[randCommonNow]);
+                        randCommonNow++;
+                        break;
+                    case 5:
+                        enemyNum = 1 + stepBossCommon;
+                        for (int i = 0; i < (int)(stepBossCommon / 2f); i++)
+                        {
+                            enemyThisRoad.Add(999);
+                        }
+                        enemyThisRoad.Add(randBossEnemyArray[randBossNow]);
+                        for (int i = 0; i < (int)(stepBossCommon - (int)(stepBossCommon / 2f)); i++)
+                        {
+                            enemyThisRoad.Add(999);
+                        }
+
+                        randBossNow++;
+
+
+
+
+                        break;
+
+                }
+                break;
 
         }
+        
+        
+        playerNow.changeWalkState(true);
+        
+        playerNode.transform.Find("bloodBar").gameObject.SetActive(true);
+        playerNode.transform.DOLocalMoveX(450f, runTime);
+        saveBattleMessage();
 
+        // The fight deck is built from copies of the good and bad packs, so using cards during
+        // the fight does not change the owned packs.
+        List<card> list2 = new List<card>();
+        for (int k = 0; k < goodPackNow.Count; k++)
+        {
+            list2.Add(goodPackNow[k].copy());
+        }
+        for (int l = 0; l < badPackNow.Count; l++)
+        {
+            list2.Add(badPackNow[l].copy());
+        }
 
+        fightPack = tools.RandomSortList(list2);
+        // target starts at the last enemy index, which is the last one spawned by doSpawnEnemy.
+        target = enemyNum - 1;
+        StartCoroutine(doSpawnEnemy());
     }
 
     IEnumerator delayEndFight()

@@ -306,6 +306,33 @@ public partial class mainGame : MonoBehaviour {
         }
     }
 
+    /// <summary>
+    /// Keeps the card in slot pos clickable only while the energy bar holds its cost, for as long
+    /// as that card stays in the slot.
+    /// </summary>
+    IEnumerator CantUseCardCheck(int pos) {
+        GameObject node = handNode[pos];
+        while (node != null && handNode[pos] == node) {
+            node.GetComponent<Button>().interactable = energyBar.transform.localScale.x >= handCost[pos] / 5f;
+            yield return null;
+        }
+    }
+
+    /// <summary>
+    /// The returning book card is played again, free, from a random hand slot; the card it
+    /// displaces goes back to the pile.
+    /// </summary>
+    void playCardAtRandom(card c) {
+        if (!startState) {
+            return;
+        }
+        int pos = Random.Range(0, 4);
+        fightPack.Add(handPack[pos]);
+        Destroy(handNode[pos]);
+        drawCard(c, pos);
+        playACard(pos);
+    }
+
     IEnumerator destroyShowCard(GameObject showCard) {
         yield return new WaitForSeconds(0.5f);
         Destroy(showCard);
@@ -338,111 +365,25 @@ public partial class mainGame : MonoBehaviour {
         Destroy(bNode);
     }
 
-    public void attack(player target, card c, int handPos) {
-        IEnumerator changeBlood(float waitTime) {
-            // trueDamage feeds the damage cases and adds the global modifiers to effect 0's value.
-            // d feeds heal and stun, uses each effect's own value, and takes column 3 instead of 2
-            // once the card is upgraded.
-            int trueDamage = c.useEffect[0][2] + damageChange + enemyDamageUp;
-            int trueDamageTimes = 1;
-            if (c.useEffect[0][1] == 9 || c.useEffect[0][1] == 16) {
-                // For multi-hit codes 9 and 16, column 3 of effect 0 is the hit count.
-                trueDamageTimes = c.useEffect[0][3];
-            }
 
-            if (c.rare == 8) {
-                trueDamage += skillKINGDamage;
-            }
+    // The buildings offered after a road, and the index of the one chosen, read by actEvent.
+    public int[] randEndBuild;
+    public int ind;
+    public GameObject nextSceneOnNode;
+    // Roads left on this street.
+    int roadNumNow => 5 - roadNum;
 
-            yield return new WaitForSeconds(waitTime);
-            for (int i = 0; i < c.useEffect.Length; i++) {
-                int d = c.useEffect[i][2] + shortFactorChange1[handPos] + longFactorChange;
-                if (c.haveUp) {
-                    d = c.useEffect[i][3] + shortFactorChange1[handPos] + longFactorChange;
-                }
+    // Name and description of the buildings beyond 1, 2, 3 and 5: rest, event and shop.
+    Dictionary<int, (string name, string des)> houseNow = new Dictionary<int, (string name, string des)> {
+        { -1, ("休息室\nRest", "回复全部生命") },
+        { 0, ("扭蛋机\nGacha", "来一次随机事件") },
+        { 4, ("商店\nShop", "用物品换购新的物品") },
+    };
 
-                // cardD is 0 for dept 1 cards and -1 for all others. It is passed on with every
-                // blood change.
-                int cardD = -1;
-                if (c.dept == 1) {
-                    cardD = 0;
-                }
-
-                switch (c.useEffect[i][1]) {
-                    case 0:
-                    case 6:
-                    case 8:
-                    case 10:
-                    case 11:
-                    case 12:
-                    case 13:
-                    case 14:
-                    case 15:
-                    case 17:
-                    case 18:
-                    {
-                        target.changeBlood(0, trueDamage, cardD);
-                        break;
-                    }
-                    case 1: {
-                        target.changeBlood(1, d, cardD);
-                        break;
-                    }
-                    case 7: {
-                        target.changeBlood(0, trueDamage, cardD);
-                        int count = 1;
-
-                        // Each queued hit reads count when its wait starts, and every wait is
-                        // started before any of them finishes, so all the delays are 0.1 s.
-                        IEnumerator wait() {
-                            yield return new WaitForSeconds(0.1f * count);
-                            target.changeBlood(0, trueDamage, cardD);
-                            count++;
-                        }
-
-                        // Always makes at least one extra hit, then keeps adding hits while a roll
-                        // in 0 to 99 falls below useEffect[1][2] plus the slot modifier. A chance
-                        // of 100 or more never stops.
-                        do {
-                            StartCoroutine(wait());
-                        } while (Random.Range(0, 100) < c.useEffect[1][2] + shortFactorChange2[handPos]);
-
-                        break;
-                    }
-                    case 3: {
-                        enemysTrans.DOLocalMoveX(enemysTrans.GetComponent<RectTransform>().anchoredPosition.x - 200, 0.2f);
-                        break;
-                    }
-                    case 9:
-                    case 16: {
-                        // Hit j lands after 0.1*j s, so 3 hits land at 0, 0.1 and 0.2 s.
-                        IEnumerator wait(int hitIndex) {
-                            yield return new WaitForSeconds(0.1f * hitIndex);
-                            target.changeBlood(0, trueDamage, cardD);
-                        }
-
-                        for (int j = 0; j < trueDamageTimes; j++) {
-                            StartCoroutine(wait(j));
-                        }
-
-                        break;
-                    }
-                    case 4: {
-                        target.attackCantTime += d;
-                        break;
-                    }
-                    case 5: {
-                        // Range with int bounds excludes the top value, so the +1 allows the full
-                        // trueDamage. A negative trueDamage gives an empty range.
-                        target.changeBlood(0, Random.Range(0, trueDamage + 1), cardD);
-                        break;
-                    }
-                }
-            }
-        }
-
-        // The 0.2 s wait delays the effects until the card animation has had time to play.
-        StartCoroutine(changeBlood(0.2f));
+    static int[] ArrayInsert(int[] array, int index, int value) {
+        List<int> list = new List<int>(array);
+        list.Insert(Mathf.Clamp(index, 0, list.Count), value);
+        return list.ToArray();
     }
 
     /// <summary>
@@ -454,7 +395,7 @@ public partial class mainGame : MonoBehaviour {
             yield return new WaitForSeconds(2f);
             tools.loadBlack(delegate {
                 int buildNum = 2;
-                int[] randEndBuild = { 1, 2, 3, 5 };
+                randEndBuild = new int[] { 1, 2, 3, 5 };
                 for (int i = 0; i < tools.configI.Length; i++) {
                     // Each configI entry is inserted into the base building list and raises
                     // buildNum. buildNum starts at 2 although four ids are listed, so only the
@@ -523,7 +464,7 @@ public partial class mainGame : MonoBehaviour {
                     buildBNode.GetComponent<CanvasGroup>().DOFade(0.5f, 2);
                     playerNode.GetComponent<RectTransform>().anchoredPosition = new Vector2(-400, -40);
                     playerNow.changeWalkState(true);
-                    StartCoroutine(bossChange());
+                    StartCoroutine(actEvent());
                 }
 
                 // Used for skip. Node 1 may already be gone, so the destroys are wrapped in try
@@ -617,6 +558,7 @@ public partial class mainGame : MonoBehaviour {
                         }
                         else {
                             if (changeCoin(0, cost)) {
+                                this.ind = ind;
                                 // When there are exactly two options, the one not picked is
                                 // removed. With more options, the others stay until the fade.
                                 if (buildNum == 2) {
@@ -662,7 +604,7 @@ public partial class mainGame : MonoBehaviour {
                 // Listeners are cleared first so skip does not pile up done2 calls across stages.
                 otherButton.GetComponent<Button>().onClick.RemoveAllListeners();
                 otherButton.GetComponent<Button>().onClick.AddListener(delegate { tools.loadBlack(done2); });
-                otherButton.sizeDelta = new Vector2(500, 100);
+                otherButton.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 100);
                 otherTitle.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -otherButton.GetComponent<RectTransform>().anchoredPosition.y + 250);
             });
         }

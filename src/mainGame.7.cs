@@ -4,9 +4,7 @@ using UnityEngine.UI;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using DG.Tweening;
-using VoxelBusters.NativePlugins;
 using System;
-using VoxelBusters.AssetStoreProductUtility.Demo;
 using Wind.Advertisements.Android;
 using Newtonsoft.Json;
 
@@ -28,7 +26,7 @@ public partial class mainGame : MonoBehaviour
             case -1:
                 playerNow.showTalk(42, 2f);
                 playerNow.changeBlood(1, playerNow.attr.bloodMax);
-                StartCoroutine(checkGame());
+                StartCoroutine(delayEndFight());
                 break;
             case 0:
                 changeTextColor(true);

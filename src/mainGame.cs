@@ -556,9 +556,9 @@ public partial class mainGame : MonoBehaviour
             stepAttackSpeed = (stepNumNow + 2) / 7 * 0.2f;
             stepBossCommon = (stepNumNow + 1) / 7;
 
-            // runTime is the argument passed to runPoint / creatStartEnemy. It is 5 only for a
+            // runTime is the argument passed to runPoint / chooseStartRoute. It is 5 only for a
             // fresh first fight past the guide.
-            int runTime = 2;
+            runTime = 2;
 
 
             if (firstState)
@@ -644,7 +644,7 @@ public partial class mainGame : MonoBehaviour
                     return;
                 }
 
-                StartCoroutine(creatStartEnemy(runTime));
+                StartCoroutine(chooseStartRoute());
             }
             else
             {
@@ -1037,40 +1037,13 @@ public partial class mainGame : MonoBehaviour
             catch
             {
             }
+            StartCoroutine(fxb());
 
 
             handNode[pos].GetComponent<Button>().onClick.AddListener(() =>
             {
                 tools.playAudio("click", false, 1f);
-
-                //判断体力是否可以出牌
-                if (playerNow.attr.move == 1)
-                {
-                    if (playerNow.attr.battleEnergy >= 2 && handCost[pos] < 3)
-                    {
-                        // useType 0 cards first show target selection. Others are played at once
-                        // through tools.playCard.
-                        if (handPack[pos].useType == 0)
-                        {
-                            handNode[pos].GetComponent<card>().targetShowState(true);
-                            nextCardNode.SetActive(false);
-                        }
-                        else
-                        {
-                            handNode[pos].GetComponent<card>().targetShowState(false);
-                            nextCardNode.SetActive(false);
-                            tools.playCard(pos);
-                        }
-                    }
-                    else
-                    {
-                        showSmallTips("体力不足哟~");
-                    }
-                }
-                else
-                {
-                    showSmallTips("目标死亡~");
-                }
+                ProcessClick(pos);
             });
         }
 

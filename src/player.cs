@@ -137,7 +137,7 @@ public class player : MonoBehaviour
     /// </summary>
     /// <param name="type">changeBloodType</param>
     /// <param name="ori">0为玩家 1为敌人</param>
-    public bool changeBlood(int type, int num, int ori)
+    public bool changeBlood(int type, int num, int ori = -1)
     {
         // Only types 6 and 7 (paying health or max health) ever return true, meaning the cost was
         // paid.
@@ -673,7 +673,7 @@ public class player : MonoBehaviour
     /// <param name="id">对话数据id</param>
     /// <param name="time">气泡显示时间</param>
     /// <param name="side">0左 1右</param>
-    public void showTalk(int id, float time, int side)
+    public void showTalk(int id, float time, int side = 0)
     {
         mg.tools.playAudio("qipao");
         if (side == 0)
