@@ -78,6 +78,8 @@ namespace UnityEngine
             return type.IsAbstract ? null : AddComponent(type);
         }
 
+        public T[] GetComponents<T>() => components.OfType<T>().ToArray();
+
         public T GetComponentInChildren<T>()
         {
             var found = Find(transform, typeof(T));
