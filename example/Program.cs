@@ -119,11 +119,10 @@ public static class Program
             case "set":
             {
                 var go = parts.Length > 2 ? Find(parts[1]) : null;
-                var slider = go?.GetComponents<Component>().OfType<Slider>().FirstOrDefault();
-                var input = go?.GetComponents<Component>().OfType<InputField>().FirstOrDefault();
-                if (slider != null) slider.value = float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture);
-                else if (input != null) input.text = parts[2];
-                else output.WriteLine("nothing to set there");
+                var slider = go?.GetComponents<Slider>().FirstOrDefault();
+                if (go == null) output.WriteLine("nothing to set there");
+                else if (slider != null) slider.value = float.Parse(parts[2], System.Globalization.CultureInfo.InvariantCulture);
+                else go.GetComponent<InputField>().text = parts[2];
                 break;
             }
             default: output.WriteLine("commands: click PATH | set PATH VALUE | wait SECONDS | screen | quit"); break;

@@ -19,6 +19,10 @@ public partial class mainGame : MonoBehaviour
     {
         for (int i = 0; i < 4; i++)
         {
+            // A slot's numbers start from zero, so a card that sets neither keeps none of the
+            // previous card's.
+            trueDamageFactor[i] = 0;
+            trueArmorFactor[i] = 0;
             int baseChange = 0;
             if (handPack[i].haveUp)
                 baseChange = handPack[i].useEffect[0][3] + shortFactorChange1[i] + longFactorChange;
