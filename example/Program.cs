@@ -40,7 +40,7 @@ public static class Program
         // What the scene keeps hidden until the game shows it.
         foreach (var go in new[] { mg.battleSchNode, tools.black, tools.guideNode, mg.buffSkillCant, mg.changeTargetButton, mg.endNode, mg.endNodeUnlock,
             mg.energyBarNode, mg.mainBloodNode, mg.mainCoinNode, mg.nextCardNode, mg.otherButton.gameObject, mg.otherTitle.gameObject,
-            mg.packButtonNode, mg.skillButtonNode, mg.speedButtonNode, mg.step2, mg.titleTipsNode, mg.topNode })
+            mg.packButtonNode, mg.skillButtonNode, mg.socialNode, mg.speedButtonNode, mg.step2, mg.titleTipsNode, mg.topNode })
             go.SetActive(false);
 
         On(mg.startButtonNode, mg.startButton);

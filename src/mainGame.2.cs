@@ -931,7 +931,7 @@ public partial class mainGame : MonoBehaviour
             case 0:
                 if (coin >= num)
                 {
-                    coin += num;
+                    coin -= num;
                     mainCoinNum.text = coin.ToString();
                     if (num != 0)
                     {
@@ -952,7 +952,7 @@ public partial class mainGame : MonoBehaviour
             case 2:
                 if (coin >= num)
                 {
-                    coin += num;
+                    coin -= num;
                     mainCoinNum.text = coin.ToString();
                     tools.playAudio("gold", false, 1);
                 }

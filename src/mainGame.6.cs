@@ -227,6 +227,10 @@ public partial class mainGame : MonoBehaviour {
     /// </summary>
     IEnumerator fxb() {
         yield return new WaitForSeconds(0.5f);
+        // The hand is emptied once the battle is over.
+        if (!startState) {
+            yield break;
+        }
         bool haveShortUp = true;
         List<int> upCardIds = new List<int>();
         for (int i = 0; i < 4; i++) {
@@ -409,6 +413,8 @@ public partial class mainGame : MonoBehaviour {
                 for (int i = 0; i < buildNum; i++) {
                     chooseNode[i] = tools.setAObject(tools.loadPrefab("build"), nextSceneOnNode.transform, new Vector2(50, 200));
                     Destroy(chooseNode[i].GetComponent<CanvasGroup>());
+                    // Disabled until the choice opens, as the prefab holds it.
+                    chooseNode[i].GetComponent<Button>().interactable = false;
                     int ind = i;
                     chooseNode[i].GetComponent<TextMeshProUGUI>();
                     switch (randEndBuild[ind]) {
@@ -456,8 +462,14 @@ public partial class mainGame : MonoBehaviour {
                     chooseNode[i].transform.SetAsFirstSibling();
                 }
 
+                // The buildings not taken go at the fade; the one taken stays until the player
+                // moves on.
                 void done() {
-                    Destroy(chooseNode[0]);
+                    for (int i = 0; i < buildNum; i++) {
+                        if (i != this.ind) {
+                            Destroy(chooseNode[i]);
+                        }
+                    }
                     otherTitle.gameObject.SetActive(false);
                     otherButton.gameObject.SetActive(false);
                     buildFNode.GetComponent<CanvasGroup>().DOFade(1, 2);
@@ -467,18 +479,14 @@ public partial class mainGame : MonoBehaviour {
                     StartCoroutine(actEvent());
                 }
 
-                // Used for skip. Node 1 may already be gone, so the destroys are wrapped in try
-                // blocks.
+                // Used for skip and to move on. Nodes may already be gone, so the destroys are
+                // wrapped in a try block.
                 void done2() {
                     tools.playAudio("click", false, 1);
                     try {
-                        Destroy(chooseNode[0]);
-                    }
-                    catch {
-                    }
-
-                    try {
-                        Destroy(chooseNode[1]);
+                        for (int i = 0; i < buildNum; i++) {
+                            Destroy(chooseNode[i]);
+                        }
                     }
                     catch {
                     }

@@ -539,6 +539,10 @@ public partial class mainGame : MonoBehaviour
             }
 
             enemyNode = new List<GameObject>();
+            for (int i = 0; i < handNode.Length; i++)
+            {
+                Destroy(handNode[i]);
+            }
 
             speedButtonNode.SetActive(false);
             skillButtonNode.SetActive(false);

@@ -31,14 +31,39 @@ static class Play
         return Launch(save, seed);
     }
 
+    /// <summary>Clicks as the start's click command does: the button, then one frame.</summary>
     public static bool Click(string path)
     {
         var go = Program.Find(path);
         Assert.True(go != null, "no " + path + " on screen:\n" + Program.Screen());
-        return Host.Click(go);
+        bool clicked = Host.Click(go);
+        Host.Frame();
+        return clicked;
     }
 
     public static string Screen => Program.Screen();
+
+    /// <summary>Runs frames until the condition holds, for at most the given seconds of frames.</summary>
+    public static bool Until(Func<bool> condition, float seconds = 30)
+    {
+        for (float t = 0; t < seconds && !condition(); t += 1 / 30f) Host.Frame();
+        return condition();
+    }
+
+    /// <summary>From the home screen: start a new run, take the first route and wait for the hand.</summary>
+    public static mainGame StartRoad(mainGame mg)
+    {
+        Click("startNode/startButtonNode");
+        Assert.True(Until(() => Program.Find("chooseRoute(Clone)/startRoute(Clone)/go") != null));
+        Click("chooseRoute(Clone)/startRoute(Clone)/go");
+        Assert.True(Until(() => mg.startState));
+        Until(() => Program.Find("enemyMessage(Clone)/yes") != null, 2);
+        Click("enemyMessage(Clone)/yes");
+        return mg;
+    }
+
+    /// <summary>Fills the energy bar to the given number of energy points (5 is a full bar).</summary>
+    public static void Energy(mainGame mg, float points) => mg.energyBar.transform.localScale = new Vector3(points / 5f, 1, 1);
 
     public static void Wait(float seconds) => Host.Run(seconds);
 

@@ -114,6 +114,7 @@ namespace UnityEngine
         internal MonoBehaviour owner;
         internal object waiting;
         internal float resumeAt;
+        internal int frame;
         internal bool done;
     }
 

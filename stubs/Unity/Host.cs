@@ -19,6 +19,7 @@ namespace UnityEngine
         static readonly List<Action> nextFrame = new List<Action>();
         static readonly Dictionary<string, Object> assets = new Dictionary<string, Object>();
         internal static bool reloadPending;
+        static int frame;
 
         /// <summary>Builds the scene; SceneManager.LoadScene runs it again after clearing every object.</summary>
         public static Action SceneBuilder;
@@ -44,6 +45,7 @@ namespace UnityEngine
         /// <summary>Runs one frame: Start then Update, coroutines, tweens, then destroys.</summary>
         public static void Frame(float step = 1 / 30f)
         {
+            frame++;
             Time.deltaTime = step * Time.timeScale;
             Time.time += Time.deltaTime;
             foreach (var a in nextFrame.ToList()) { nextFrame.Remove(a); Guard(a); }
@@ -53,7 +55,7 @@ namespace UnityEngine
                 if (!b.started) { b.started = true; Guard(() => Call(b, "Start")); }
                 if (Live(b)) Guard(() => Call(b, "Update"));
             }
-            foreach (var c in coroutines.ToList()) Step(c);
+            foreach (var c in coroutines.ToList()) if (c.frame != frame) Step(c);
             coroutines.RemoveAll(c => c.done);
             Guard(() => DG.Tweening.Tween.StepAll(Time.deltaTime));
             foreach (var d in doomed.ToList())
@@ -118,36 +120,36 @@ namespace UnityEngine
             return c;
         }
 
+        // Resumes a coroutine at most once a frame: it runs to its next yield, or to its end.
         static void Step(Coroutine c)
         {
-            while (!c.done)
+            if (c.done) return;
+            if (c.owner.destroyed || c.owner.gameObject == null || c.owner.gameObject.destroyed) { c.done = true; return; }
+            switch (c.waiting)
             {
-                if (c.owner.destroyed || c.owner.gameObject == null || c.owner.gameObject.destroyed) { c.done = true; return; }
-                switch (c.waiting)
-                {
-                    case WaitForSeconds w when Time.time < c.resumeAt: return;
-                    case WaitUntil u when !u.predicate(): return;
-                    case Coroutine inner when !inner.done: return;
-                    case "frame": c.waiting = null; return;
-                }
-                c.waiting = null;
+                case WaitForSeconds when Time.time < c.resumeAt: return;
+                case WaitUntil u when !u.predicate(): return;
+                case Coroutine inner when !inner.done: return;
+            }
+            c.waiting = null;
+            c.frame = frame;
+            while (true)
+            {
                 var top = c.stack.Peek();
-                bool more = false;
+                bool more;
                 try { more = top.MoveNext(); }
                 catch (Exception e) { Debug.LogException(e); c.done = true; return; }
                 if (!more)
                 {
                     c.stack.Pop();
-                    if (c.stack.Count == 0) c.done = true;
+                    if (c.stack.Count == 0) { c.done = true; return; }
                     continue;
                 }
                 switch (top.Current)
                 {
-                    case IEnumerator nested: c.stack.Push(nested); break;
+                    case IEnumerator nested: c.stack.Push(nested); continue;
                     case WaitForSeconds w: c.resumeAt = Time.time + w.seconds; c.waiting = w; return;
-                    case WaitUntil u: c.waiting = u; break;
-                    case Coroutine inner: c.waiting = inner; break;
-                    default: c.waiting = "frame"; return;
+                    default: c.waiting = top.Current; return;
                 }
             }
         }
