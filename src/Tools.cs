@@ -185,7 +185,7 @@ public class Tools : MonoBehaviour
 
             if (temp1.Length > 1)
             {
-                ori = temp1[0] + num[i] + temp1[1];
+                ori = temp1[0] + num[i] + string.Join(key[i], temp1, 1, temp1.Length - 1);
             }
             else
             {
