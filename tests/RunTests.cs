@@ -417,6 +417,43 @@ public class RunTests
     }
 
     [Fact]
+    public void ABossRoadOffersTwoSkillChoicesThenTheNextStreet()
+    {
+        var mg = Play.Returning(Play.NewSave());
+        mg.roadNum = 4;
+        Play.StartRoad(mg);
+        Assert.Equal(5, mg.roadNum);
+        Assert.Equal(1, mg.enemyNow.Single().type);
+        int skills = mg.skillPack.Count;
+        mg.enemyNow[0].changeBlood(5, 999);
+        Assert.True(Play.Until(() => Program.Find("chooseCard(Clone)/skill(Clone)") != null, 10));
+        Assert.Contains("chooseCard(Clone)/title: 选择1个技能学习", Play.Screen);
+        Play.Click("chooseCard(Clone)/skill(Clone)");
+        Play.Click("chooseCard(Clone)/skill(Clone)");
+        Assert.Equal(skills + 2, mg.skillPack.Count);
+        var rest = mg.nextSceneOnNode.transform.Cast<Transform>().First(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains("休息室"));
+        Assert.True(Host.Click(rest.gameObject));
+        Assert.True(Play.Until(() => mg.startState, 20));
+        Assert.Equal(2, mg.streetNum);
+        Assert.Equal(1, mg.roadNum);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void ACardChoiceSwapsTheOfferedCardForOneOfTheDeck()
+    {
+        var mg = Play.Returning(Play.NewSave());
+        mg.goodPackNow.Add(Card(mg, -1));
+        mg.chooseACard(3, 0, () => { }, -1, new[] { 66, 33 });
+        Play.Wait(0.4f);
+        var offered = Program.Find("chooseCard(Clone)/card(Clone)[1]").GetComponent<card>().cardName;
+        Play.Click("chooseCard(Clone)/card(Clone)[1]");
+        Play.Click("chooseCard(Clone)/exchange/card(Clone)");
+        Assert.Equal(offered, mg.goodPackNow.Single().cardName);
+        Assert.DoesNotContain("chooseCard(Clone)", Play.Screen);
+    }
+
+    [Fact]
     public void TheLastBossRoadEndsInTheWinEndingAndUnlocksTheNextStep()
     {
         var mg = Play.Returning(Play.NewSave());
