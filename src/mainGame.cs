@@ -560,8 +560,8 @@ public partial class mainGame : MonoBehaviour
             stepAttackSpeed = (stepNumNow + 2) / 7 * 0.2f;
             stepBossCommon = (stepNumNow + 1) / 7;
 
-            // runTime is the argument passed to runPoint / chooseStartRoute. It is 5 only for a
-            // fresh first fight past the guide.
+            // runTime is the argument passed to runPoint, directly or by chooseStartRoute's route
+            // button. It is 5 only for a fresh first fight past the guide.
             runTime = 2;
 
 
