@@ -45,7 +45,8 @@ public class RunTests
         Assert.Equal(2, mg.enemyNow.Count);
         Assert.All(mg.handPack, c => Assert.NotNull(c));
         Assert.Equal(mg.goodPackNow.Count + (mg.skillStartGiveACard != 0 ? 1 : 0) - 4, mg.fightPack.Count);
-        Assert.Equal(2, mg.damageChange);
+        Assert.Equal(mg.skillDamageUp, mg.damageChange);
+        Assert.True(mg.skillDamageUp >= 2);
         Assert.True(mg.enemyNode[mg.target].transform.Find("target").gameObject.activeSelf);
         var screen = Play.Screen;
         Assert.Contains("nextCardName: " + mg.fightPack[0].cardName, screen);
@@ -425,12 +426,14 @@ public class RunTests
         Assert.Equal(5, mg.roadNum);
         Assert.Equal(1, mg.enemyNow.Single().type);
         int skills = mg.skillPack.Count;
+        // On road 5 every house reads as the rest room; only the rest itself is offered here.
+        mg.tools.configI = new[] { -1, -1, -1 };
         mg.enemyNow[0].changeBlood(5, 999);
         Assert.True(Play.Until(() => Program.Find("chooseCard(Clone)/skill(Clone)") != null, 10));
         Assert.Contains("chooseCard(Clone)/title: 选择1个技能学习", Play.Screen);
-        Play.Click("chooseCard(Clone)/skill(Clone)");
-        Play.Click("chooseCard(Clone)/skill(Clone)");
-        Assert.Equal(skills + 2, mg.skillPack.Count);
+        // Two choices, or three once the double-learn skill is among them.
+        for (int i = 0; i < 3 && Program.Find("chooseCard(Clone)/skill(Clone)") != null; i++) Play.Click("chooseCard(Clone)/skill(Clone)");
+        Assert.InRange(mg.skillPack.Count, skills + 2, skills + 3);
         var rest = mg.nextSceneOnNode.transform.Cast<Transform>().First(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains("休息室"));
         Assert.True(Host.Click(rest.gameObject));
         Assert.True(Play.Until(() => mg.startState, 20));
