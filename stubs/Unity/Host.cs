@@ -70,7 +70,7 @@ namespace UnityEngine
             }
         }
 
-        /// <summary>Runs frames for the given scaled or, while paused, unscaled seconds.</summary>
+        /// <summary>Runs as many frames as the given seconds hold at the step; time in them moves by the time scale.</summary>
         public static void Run(float seconds, float step = 1 / 30f)
         {
             for (float t = 0; t < seconds; t += step) Frame(step);
