@@ -24,12 +24,23 @@ public static class Program
         void Put(Component c, GameObject parent) => c.transform.SetParent(parent.transform, false);
         void On(GameObject button, UnityAction action) => button.GetComponent<Button>().onClick.AddListener(action);
 
-        // The home screen's parts sit in startNode, the summary's in endNode.
-        mg.buffNumText = Enumerable.Range(0, 3).Select(i => Under(mg.startNode, "buffNumText" + i).GetComponent<Text>()).ToArray();
-        mg.buffButton = Enumerable.Range(0, 4).Select(i => Under(mg.startNode, "buffButton" + i).GetComponent<Button>()).ToArray();
-        foreach (var go in new[] { mg.startButtonNode, mg.stepLeftNode, mg.stepRightNode, mg.mainAdsButton, mg.buffNumNode4, mg.buffAdvNode4, mg.buffSkillCant })
-            Put(go.transform, mg.startNode);
-        foreach (var c in new Component[] { mg.stepNumText, mg.mainAdsNumText }) Put(c, mg.startNode);
+        // Each part sits in the container that the game shows and hides it through: the home
+        // controls in step1 and the buffs in step2, both in startNode; the summary's in endNode.
+        foreach (var go in new[] { mg.step1, mg.step2 }) Put(go.transform, mg.startNode);
+        mg.buffNumText = Enumerable.Range(0, 3).Select(i => Under(mg.step2, "buffNumText" + i).GetComponent<Text>()).ToArray();
+        mg.buffButton = Enumerable.Range(0, 4).Select(i => Under(mg.step2, "buffButton" + i).GetComponent<Button>()).ToArray();
+        foreach (var go in new[] { mg.startButtonNode, mg.stepLeftNode, mg.stepRightNode, mg.mainAdsButton })
+            Put(go.transform, mg.step1);
+        foreach (var go in new[] { mg.buffNumNode4, mg.buffAdvNode4, mg.buffSkillCant }) Put(go.transform, mg.step2);
+        foreach (var c in new Component[] { mg.stepNumText, mg.mainAdsNumText }) Put(c, mg.step1);
+        Put(mg.cardTrans, mg.cardsNode);
+        foreach (var c in new Component[] { mg.nextCardName, mg.nextCardCost, mg.nextCardImage }) Put(c, mg.nextCardNode);
+        Put(mg.energyBar.transform, mg.energyBarNode);
+        Put(mg.battleSchText, mg.battleSchNode);
+        Put(mg.mainBloodNum, mg.mainBloodNode);
+        Put(mg.mainCoinNum, mg.mainCoinNode);
+        Put(mg.titleTipsText, mg.titleTipsNode);
+        Put(mg.bigTipsText, mg.bigTipsNode.gameObject);
         foreach (var go in new[] { mg.endNodeMission, mg.endNodetitle, mg.endNodeGoods, mg.endNodeSkills, mg.endNodeMeat, mg.endNodeButton, mg.endNodeUnlock })
             Put(go.transform, mg.endNode);
         Put(tools.guideTalkButtonText, tools.guideTalkButton);
@@ -54,9 +65,9 @@ public static class Program
         for (int i = 0; i < 4; i++) { int k = i; mg.buffButton[i].onClick.AddListener(() => mg.buyABuff(k)); }
         On(mg.endNodeButton, mg.restart);
         On(Under(mg.topNode, "pauseButton").gameObject, mg.pauseButton);
-        On(Under(mg.startNode, "openSetting").gameObject, mg.openSetting);
-        On(Under(mg.startNode, "stepTips").gameObject, mg.stepTips);
-        On(Under(mg.startNode, "openCardShowAll").gameObject, mg.openCardShowAll);
+        On(Under(mg.step1, "openSetting").gameObject, mg.openSetting);
+        On(Under(mg.step1, "stepTips").gameObject, mg.stepTips);
+        On(Under(mg.step1, "openCardShowAll").gameObject, mg.openCardShowAll);
         return mg;
     }
 

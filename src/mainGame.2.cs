@@ -1014,22 +1014,20 @@ public partial class mainGame : MonoBehaviour
                 break;
             }
         }
-        // Without save data, the enemies are sent off and cleared, then the end-of-stage heal is
-        // given. The extra heal is checked after the first one, so it applies only if health is
-        // still at 50% or below.
-        if (!haveSaveData)
+        // Once for each won road, the enemies are sent off and cleared, the road's coins are paid,
+        // then the end-of-stage heal is given. The extra heal is checked after the first one, so
+        // it applies only if health is still at 50% or below.
+        for (int i = 0; i < enemyNow.Count; i++)
         {
-            for (int i = 0; i < enemyNow.Count; i++)
-            {
-                enemyNow[i].state = -1;
-                enemyNow[i].moveState = false;
-                enemyNow[i].transform.DOMoveX(-2000, 2);
-            }
-            playerNow.changeBlood(1, skillEndRecover, -1);
-            if ((float)playerNow.attr.bloodNow / (float)playerNow.attr.bloodMax <= 0.5f)
-            {
-                playerNow.changeBlood(1, skillEnd50PRecover, -1);
-            }
+            enemyNow[i].state = -1;
+            enemyNow[i].moveState = false;
+            enemyNow[i].transform.DOMoveX(-2000, 2);
+        }
+        changeCoin(1, missionRewardCoin);
+        playerNow.changeBlood(1, skillEndRecover, -1);
+        if ((float)playerNow.attr.bloodNow / (float)playerNow.attr.bloodMax <= 0.5f)
+        {
+            playerNow.changeBlood(1, skillEnd50PRecover, -1);
         }
         // Street 3, road 5 is the last stage. The battle UI is hidden and the win ending starts
         // after 10 s. Any other stage stops the battle and opens the building choice after 4 s.

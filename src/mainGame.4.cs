@@ -598,9 +598,8 @@ public partial class mainGame : MonoBehaviour
         ES3.Save<List<int>>("skillPack", skillIdList);
         ES3.Save<int>("coin", coin);
         ES3.Save<int>("buffDamage", buffDamage);
-        // These are stored one lower than the current values.
-        ES3.Save<int>("randCommonNow", randCommonNow - 1);
-        ES3.Save<int>("randBossNow", randBossNow - 1);
+        ES3.Save<int>("randCommonNow", randCommonNow);
+        ES3.Save<int>("randBossNow", randBossNow);
         ES3.Save<int>("randEventNow", randEventNow);
     }
     public void pauseButton()

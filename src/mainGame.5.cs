@@ -229,6 +229,8 @@ public partial class mainGame : MonoBehaviour
         // Entry 999 is added wherever a fixed common enemy is placed, the others come from the
         // pre-shuffled random pools.
         this.runTime = runTime;
+        // Saved before the draws, so a continued road draws the same enemies again.
+        saveBattleMessage();
         enemyThisRoad = new List<int>();
         // enemyThisRoad is left empty for a streetNum or roadNum not listed here, while
         // enemyNum keeps its earlier value, and doSpawnEnemy then indexes past the end.
@@ -405,7 +407,6 @@ public partial class mainGame : MonoBehaviour
         
         playerNode.transform.Find("bloodBar").gameObject.SetActive(true);
         playerNode.transform.DOLocalMoveX(450f, runTime);
-        saveBattleMessage();
 
         // The fight deck is built from copies of the good and bad packs, so using cards during
         // the fight does not change the owned packs.

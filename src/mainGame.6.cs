@@ -564,6 +564,9 @@ public partial class mainGame : MonoBehaviour {
                         if (randEndBuild[ind] == 1 && haveUp == false) {
                             showSmallTips("没有可以升级的物品了");
                         }
+                        else if (randEndBuild[ind] == 3 && badPackNow.Count == 0) {
+                            showSmallTips("没有烦恼可以移除了");
+                        }
                         else {
                             if (changeCoin(0, cost)) {
                                 this.ind = ind;

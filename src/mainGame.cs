@@ -544,6 +544,12 @@ public partial class mainGame : MonoBehaviour
                 Destroy(handNode[i]);
             }
 
+            // The building taken after the last road goes when the next road starts.
+            foreach (Transform building in nextSceneOnNode.transform)
+            {
+                Destroy(building.gameObject);
+            }
+
             speedButtonNode.SetActive(false);
             skillButtonNode.SetActive(false);
             packButtonNode.SetActive(false);
@@ -652,6 +658,8 @@ public partial class mainGame : MonoBehaviour
             }
             else
             {
+                // Every road starts from neutral per-fight values; doSpawnEnemy adds the skills'.
+                renewData();
                 runPoint(runTime);
             }
         }

@@ -12,9 +12,9 @@ public class HomeTests
     {
         Play.Launch(Play.NewSave());
         var screen = Play.Screen;
-        Assert.Contains("startNode/stepNumText: 0", screen);
-        Assert.Contains("mainCoinNum: 0", screen);
-        Assert.Contains("startNode/mainAdsNumText: 10/10", screen);
+        Assert.Contains("startNode/step1/stepNumText: 0", screen);
+        Assert.Contains("mainCoinNode/mainCoinNum: 0", screen);
+        Assert.Contains("startNode/step1/mainAdsNumText: 10/10", screen);
         Assert.Contains("guideNode/guideTalkNode/guideTalkText: 欢迎来到街头", screen);
         Play.NoErrors();
     }
@@ -31,7 +31,7 @@ public class HomeTests
         ES3.Save("guideStep", 2);
         var mg = Play.Launch(save);
         Assert.Equal(3, mg.stepNumNow);
-        Assert.Contains("startNode/stepNumText: 3", Play.Screen);
+        Assert.Contains("startNode/step1/stepNumText: 3", Play.Screen);
         Assert.Contains("guideTalkText: 这次从头开始", Play.Screen);
     }
 
@@ -63,24 +63,24 @@ public class HomeTests
         Play.Launch(save);
         ES3.Save("stepNumHigh", 2);
         var mg = Play.Launch(save);
-        Assert.Contains("startNode/stepRightNode [button, disabled]", Play.Screen);
-        Play.Click("startNode/stepLeftNode");
-        Assert.Contains("startNode/stepRightNode [button]", Play.Screen);
-        Play.Click("startNode/stepLeftNode");
+        Assert.Contains("startNode/step1/stepRightNode [button, disabled]", Play.Screen);
+        Play.Click("startNode/step1/stepLeftNode");
+        Assert.Contains("startNode/step1/stepRightNode [button]", Play.Screen);
+        Play.Click("startNode/step1/stepLeftNode");
         Assert.Equal(0, mg.stepNumNow);
         Assert.DoesNotContain("stepLeftNode", Play.Screen);
-        Play.Click("startNode/stepRightNode");
-        Play.Click("startNode/stepRightNode");
+        Play.Click("startNode/step1/stepRightNode");
+        Play.Click("startNode/step1/stepRightNode");
         Assert.Equal(2, mg.stepNumNow);
-        Assert.Contains("startNode/stepNumText: 2", Play.Screen);
-        Assert.False(Play.Click("startNode/stepRightNode"));
+        Assert.Contains("startNode/step1/stepNumText: 2", Play.Screen);
+        Assert.False(Play.Click("startNode/step1/stepRightNode"));
     }
 
     [Fact]
     public void StepTipsOpenAndClose()
     {
         Play.Returning(Play.NewSave());
-        Play.Click("startNode/stepTips");
+        Play.Click("startNode/step1/stepTips");
         Play.Click("stepTips(Clone)/close");
         Play.Wait(0.1f);
         Assert.DoesNotContain("stepTips(Clone)", Play.Screen);
@@ -91,7 +91,7 @@ public class HomeTests
     {
         var save = Play.NewSave();
         Play.Returning(save);
-        Play.Click("startNode/openSetting");
+        Play.Click("startNode/step1/openSetting");
         Program.Command("set settingNode(Clone)/bgm 0.25", Console.Out);
         Program.Command("set settingNode(Clone)/sfx 0.5", Console.Out);
         Play.Click("settingNode(Clone)/close");
@@ -102,7 +102,7 @@ public class HomeTests
 
     static string EnterCode(string code)
     {
-        Play.Click("startNode/openSetting");
+        Play.Click("startNode/step1/openSetting");
         Program.Command("set settingNode(Clone)/code " + code, Console.Out);
         Play.Click("settingNode(Clone)/code/button");
         var tip = Play.Screen.Split('\n').LastOrDefault(l => l.StartsWith("smallTips"));
@@ -133,12 +133,12 @@ public class HomeTests
     {
         var save = Play.NewSave();
         var mg = Play.Returning(save);
-        Play.Click("startNode/mainAdsButton");
+        Play.Click("startNode/step1/mainAdsButton");
         Assert.Contains("当前没有广告", Play.Screen);
         Assert.Equal(0, mg.adsDiamondTimes);
 
         Play.AdReady();
-        Play.Click("startNode/mainAdsButton");
+        Play.Click("startNode/step1/mainAdsButton");
         Play.Wait(0.1f);
         Assert.Equal(1, mg.adsDiamondTimes);
         Assert.Equal(1, mg.buffNum.Sum());
@@ -148,7 +148,7 @@ public class HomeTests
         Play.Launch(save);
         Play.Wait(2f);
         Play.AdReady();
-        Play.Click("startNode/mainAdsButton");
+        Play.Click("startNode/step1/mainAdsButton");
         Assert.Contains("今天已经看过10次广告了", Play.Screen);
         Assert.True(UnityEngineAdStillReady());
     }
@@ -165,7 +165,7 @@ public class HomeTests
     public void HandbookListsGoodsAndSkillsWithLockedEntries()
     {
         Play.Returning(Play.NewSave());
-        Play.Click("startNode/openCardShowAll");
+        Play.Click("startNode/step1/openCardShowAll");
         var screen = Play.Screen;
         Assert.Contains("showAll(Clone)/title: 物品图鉴", screen);
         Assert.Contains("hideCard(Clone)/type/typeName: 到达阶段2解锁", screen);
@@ -187,8 +187,9 @@ public class HomeTests
     {
         var save = Play.NewSave();
         var mg = Play.Returning(save);
-        Play.Click("startNode/startButtonNode");
+        Play.Click("startNode/step1/startButtonNode");
         Assert.Equal(8, mg.goodPackNow.Count);
+        Assert.DoesNotContain("startButtonNode", Play.Screen);
         Play.Wait(1f);
         Play.Click("chooseRoute(Clone)/startRoute(Clone)/go");
         Assert.Equal(10, mg.goodPackNow.Count);
@@ -196,14 +197,21 @@ public class HomeTests
         var saved = ES3.Load<List<int[]>>("goodPackNow").Select(c => c[0]).ToList();
 
         mg = Play.Launch(save);
-        Play.Click("startNode/startButtonNode");
+        Play.Click("startNode/step1/startButtonNode");
         Play.Click("ask(Clone)/yes");
         Assert.Equal(saved, mg.goodPackNow.Select(c => c.id).ToList());
         Assert.Single(mg.skillPack);
         Assert.Equal(1, mg.roadNum);
+        // The continued road goes on to the next one, whose enemy comes from the saved pool.
+        Play.Fight(mg).enemyNow[0].changeBlood(5, 999);
+        Assert.True(Play.Until(() => mg.otherButton.gameObject.activeSelf, 10));
+        Host.Click(mg.otherButton.gameObject);
+        Assert.True(Play.Until(() => mg.roadNum == 2 && mg.enemyNow.Count == 1, 15));
+        Assert.Equal(mg.randCommonEnemyArray[0], mg.enemyNow[0].id);
+        Play.NoErrors();
 
         mg = Play.Launch(save);
-        Play.Click("startNode/startButtonNode");
+        Play.Click("startNode/step1/startButtonNode");
         Play.Click("ask(Clone)/no");
         Assert.False(ES3.Load<bool>("haveSaveData"));
         Assert.Equal(8, mg.goodPackNow.Count);
@@ -212,28 +220,40 @@ public class HomeTests
     }
 
     [Fact]
-    public void BuffsSpendOneSavedBuffEach()
+    public void BuffsSpendOneSavedBuffEachDuringTheWalk()
     {
         var save = Play.NewSave();
         Play.Launch(save);
         ES3.Save("guideStep", 4);
         ES3.Save("buffNum", new[] { 1, 1, 1 });
         var mg = Play.Launch(save);
-        Play.Click("startNode/buffButton0");
-        Play.Click("startNode/buffButton1");
-        Play.Click("startNode/buffButton2");
+        Assert.DoesNotContain("buffButton", Play.Screen);
+        Play.Click("startNode/step1/startButtonNode");
+        Play.Until(() => Program.Find("chooseRoute(Clone)/startRoute(Clone)/go") != null);
+        Play.Click("chooseRoute(Clone)/startRoute(Clone)/go");
+        Assert.Contains("startNode/step2/buffNumText0: 1", Play.Screen);
+        Play.Click("startNode/step2/buffButton0");
+        Play.Click("startNode/step2/buffButton1");
+        Play.Click("startNode/step2/buffButton2");
         Assert.Equal(90, mg.playerNow.attr.bloodMax);
         Assert.Equal(1, mg.buffDamage);
         Assert.Equal(100, mg.coin);
         Assert.Equal(new[] { 0, 0, 0 }, ES3.Load<int[]>("buffNum"));
 
-        Play.Click("startNode/buffButton0");
-        Play.Click("startNode/buffButton2");
+        Play.Click("startNode/step2/buffButton0");
+        Play.Click("startNode/step2/buffButton2");
         Assert.Equal(90, mg.playerNow.attr.bloodMax);
         Assert.Equal(100, mg.coin);
 
-        Play.Click("startNode/buffButton3");
+        // The fourth buff is a skill for watching an ad.
+        Play.Click("startNode/step2/buffButton3");
         Assert.Single(mg.skillPack);
-        Assert.False(Play.Click("startNode/buffButton3"));
+        Play.AdReady();
+        Play.Click("startNode/step2/buffButton3");
+        Play.Wait(0.1f);
+        Assert.Equal(2, mg.skillPack.Count);
+        Assert.False(Play.Click("startNode/step2/buffButton3"));
+        Assert.True(Play.Until(() => mg.startState, 10));
+        Assert.DoesNotContain("buffButton", Play.Screen);
     }
 }

@@ -53,9 +53,15 @@ static class Play
     /// <summary>From the home screen: start a new run, take the first route and wait for the hand.</summary>
     public static mainGame StartRoad(mainGame mg)
     {
-        Click("startNode/startButtonNode");
+        Click("startNode/step1/startButtonNode");
         Assert.True(Until(() => Program.Find("chooseRoute(Clone)/startRoute(Clone)/go") != null));
         Click("chooseRoute(Clone)/startRoute(Clone)/go");
+        return Fight(mg);
+    }
+
+    /// <summary>Waits for the road's fight to start and closes the enemy's introduction.</summary>
+    public static mainGame Fight(mainGame mg)
+    {
         Assert.True(Until(() => mg.startState));
         Until(() => Program.Find("enemyMessage(Clone)/yes") != null, 2);
         Click("enemyMessage(Clone)/yes");

@@ -21,7 +21,7 @@ public class RunTests
     public void RouteChoiceOffersThreeRoutesAndTheChosenOneAddsItsCardsAndSkill()
     {
         var mg = Play.Returning(Play.NewSave());
-        Play.Click("startNode/startButtonNode");
+        Play.Click("startNode/step1/startButtonNode");
         Play.Until(() => Program.Find("chooseRoute(Clone)/startRoute(Clone)/go") != null);
         Assert.Equal(0f, Time.timeScale);
         Assert.Equal(3, Play.Screen.Split('\n').Count(l => l.EndsWith("/go [button]")));
@@ -62,7 +62,7 @@ public class RunTests
         Deal(mg, -1, 0);
         Play.Energy(mg, 0);
         Host.Frame();
-        Assert.False(Play.Click("cardTrans/card(Clone)[3]"));
+        Assert.False(Play.Click("cardsNode/cardTrans/card(Clone)[3]"));
         Play.Energy(mg, 3);
         Host.Frame();
         var next = mg.fightPack[0];
@@ -212,7 +212,7 @@ public class RunTests
         Play.Click("topNode/pauseButton");
         Play.Click("ask(Clone)/yes");
         Host.Frame();
-        Assert.True(Play.Screen.Contains("startNode/startButtonNode [button]"), Play.Screen + string.Join("\n", Host.Errors));
+        Assert.True(Play.Screen.Contains("startNode/step1/startButtonNode [button]"), Play.Screen + string.Join("\n", Host.Errors));
         Play.NoErrors();
     }
 
@@ -308,27 +308,43 @@ public class RunTests
     }
 
     [Fact]
-    public void AWonRoadLeadsToTheBuildingChoiceAndTheNextRoad()
+    public void AWonRoadPaysHealsAndLeadsToTheBuildingChoiceAndTheNextRoad()
     {
-        var mg = Play.StartRoad(Play.Returning(Play.NewSave()));
+        var mg = Play.Returning(Play.NewSave());
+        mg.addSkillEffect(mg.tools.skillConfig[0]);
+        mg.addSkillEffect(mg.tools.skillConfig[18]);
+        Play.StartRoad(mg);
+        Deal(mg, -1, 0);
+        var damageShown = mg.handNode[0].GetComponent<card>().cardDesText.text;
         mg.coin = 1000;
-        // Only the workshop (water bar) besides the four fixed buildings, so it is always offered.
-        mg.tools.configI = new[] { 2, 2, 2 };
+        // Three copies each of the workshop (water bar) and the net bar among eight ids, six of which
+        // are offered, so both always are.
+        mg.tools.configI = new[] { 2, 3, 2, 3 };
+        mg.playerNow.attr.bloodNow = 50;
         mg.enemyNow[0].changeBlood(5, 999);
         Assert.False(mg.startState);
+        Assert.Equal(50 + mg.skillEndRecover, mg.playerNow.attr.bloodNow);
+        Assert.Equal(1000 + mg.missionRewardCoin, mg.coin);
         Assert.True(Play.Until(() => mg.randEndBuild != null && mg.otherButton.gameObject.activeSelf, 10));
-        Assert.Equal(5, mg.nextSceneOnNode.transform.childCount);
+        Assert.Equal(6, mg.nextSceneOnNode.transform.childCount);
+        Transform Building(string name) => mg.nextSceneOnNode.transform.Cast<Transform>().First(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains(name));
+        // The net bar with no worries to remove is refused before anything is paid.
+        Assert.True(Host.Click(Building("Netbar").gameObject));
+        Assert.Contains("没有烦恼可以移除了", Play.Screen);
+        Assert.Equal(1000 + mg.missionRewardCoin, mg.coin);
         // The workshop: pay 100, heal, then move on.
-        var workshop = mg.nextSceneOnNode.transform.Cast<Transform>().FirstOrDefault(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains("Workshop"));
         mg.playerNow.attr.bloodNow = 10;
-        Assert.True(Host.Click(workshop.gameObject));
-        Assert.Equal(900, mg.coin);
+        Assert.True(Host.Click(Building("Workshop").gameObject));
+        Assert.Equal(900 + mg.missionRewardCoin, mg.coin);
         Assert.True(Play.Until(() => mg.playerNow.attr.bloodNow > 10, 6));
         Play.Until(() => mg.otherButton.gameObject.activeSelf && mg.nextSceneOnNode.transform.childCount == 1, 3);
         Host.Click(mg.otherButton.gameObject);
         Assert.True(Play.Until(() => mg.startState, 15));
         Assert.Equal(2, mg.roadNum);
         Assert.Equal(0, mg.nextSceneOnNode.transform.childCount);
+        // The next road starts from the same per-fight values: the same card shows the same damage.
+        Deal(mg, -1, 0);
+        Assert.Equal(damageShown, mg.handNode[0].GetComponent<card>().cardDesText.text);
     }
 
     static void Visit(mainGame mg, int building)
@@ -439,6 +455,7 @@ public class RunTests
         Assert.True(Play.Until(() => mg.startState, 20));
         Assert.Equal(2, mg.streetNum);
         Assert.Equal(1, mg.roadNum);
+        Assert.Equal(0, mg.nextSceneOnNode.transform.childCount);
         Play.NoErrors();
     }
 
@@ -475,7 +492,7 @@ public class RunTests
         Assert.Contains("endNode/endNodeUnlock/text: 解锁第1阶段！", Play.Screen);
         Play.Click("endNode/endNodeButton");
         Host.Frame();
-        Assert.Contains("startNode/stepNumText: 1", Play.Screen);
+        Assert.Contains("startNode/step1/stepNumText: 1", Play.Screen);
         Play.NoErrors();
     }
 
