@@ -307,6 +307,10 @@ public class RunTests
         Assert.Contains("endNode/endNodetitle: 失败……", Play.Screen);
     }
 
+    // The offered building whose name holds the given text.
+    static Transform Building(mainGame mg, string name) =>
+        mg.nextSceneOnNode.transform.Cast<Transform>().First(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains(name));
+
     [Fact]
     public void AWonRoadPaysHealsAndLeadsToTheBuildingChoiceAndTheNextRoad()
     {
@@ -327,14 +331,13 @@ public class RunTests
         Assert.Equal(1000 + mg.missionRewardCoin, mg.coin);
         Assert.True(Play.Until(() => mg.randEndBuild != null && mg.otherButton.gameObject.activeSelf, 10));
         Assert.Equal(6, mg.nextSceneOnNode.transform.childCount);
-        Transform Building(string name) => mg.nextSceneOnNode.transform.Cast<Transform>().First(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains(name));
         // The net bar with no worries to remove is refused before anything is paid.
-        Assert.True(Host.Click(Building("Netbar").gameObject));
+        Assert.True(Host.Click(Building(mg, "Netbar").gameObject));
         Assert.Contains("没有烦恼可以移除了", Play.Screen);
         Assert.Equal(1000 + mg.missionRewardCoin, mg.coin);
         // The workshop: pay 100, heal, then move on.
         mg.playerNow.attr.bloodNow = 10;
-        Assert.True(Host.Click(Building("Workshop").gameObject));
+        Assert.True(Host.Click(Building(mg, "Workshop").gameObject));
         Assert.Equal(900 + mg.missionRewardCoin, mg.coin);
         Assert.True(Play.Until(() => mg.playerNow.attr.bloodNow > 10, 6));
         Play.Until(() => mg.otherButton.gameObject.activeSelf && mg.nextSceneOnNode.transform.childCount == 1, 3);
@@ -450,8 +453,7 @@ public class RunTests
         // Two choices, or three once the double-learn skill is among them.
         for (int i = 0; i < 3 && Program.Find("chooseCard(Clone)/skill(Clone)") != null; i++) Play.Click("chooseCard(Clone)/skill(Clone)");
         Assert.InRange(mg.skillPack.Count, skills + 2, skills + 3);
-        var rest = mg.nextSceneOnNode.transform.Cast<Transform>().First(t => t.Find("name").GetComponent<TMPro.TextMeshProUGUI>().text.Contains("休息室"));
-        Assert.True(Host.Click(rest.gameObject));
+        Assert.True(Host.Click(Building(mg, "休息室").gameObject));
         Assert.True(Play.Until(() => mg.startState, 20));
         Assert.Equal(2, mg.streetNum);
         Assert.Equal(1, mg.roadNum);
