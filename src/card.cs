@@ -40,8 +40,7 @@ public class card:MonoBehaviour
     public float stateTimeNow;
 
     /// <summary>
-    /// st becomes stateTimeBase. dept2 is set from c.dept, not c.dept2. useCostBase and useEffect
-    /// are not copied here.
+    /// st becomes stateTimeBase. useCostBase and useEffect are not copied here.
     /// </summary>
     public void initCard(card c,mainGame m,float st = 0)
     {
@@ -52,7 +51,7 @@ public class card:MonoBehaviour
         this.costBase = c.costBase;
         this.type = c.type;
         this.dept = c.dept;
-        this.dept2 = c.dept;
+        this.dept2 = c.dept2;
         this.haveUp = c.haveUp;
         this.effect = c.effect;
         quality = c.quality;

@@ -550,7 +550,7 @@ public class player : MonoBehaviour
                                 changeBlood(1, 50, -1);
                                 mg.pauseGame(-1);
                                 mg.haveReborn = true;
-                                ES3.Save("haveReborn", mg.haveReborn);
+                                ES3.Save("haveReborn", mg.haveReborn, mg.settings);
                                 Destroy(node);
                             },delegate ()
                             {
@@ -768,6 +768,7 @@ public class player : MonoBehaviour
         {
             yield return new WaitForSeconds(0.5f);
             node.GetComponent<Text>().DOFade(0, 0.3f);
+            Destroy(node, 0.3f);
         }
     }
 
