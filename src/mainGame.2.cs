@@ -163,7 +163,7 @@ public partial class mainGame : MonoBehaviour
                 trueArmorFactor[i] = playerNow.getArmorMax;
 
             // 设置time
-            float timeBase = handPack[i].useEffect[0][2] + skillStateTimeUp;
+            float timeBase = (handPack[i].haveUp ? handPack[i].useEffect[0][3] : handPack[i].useEffect[0][2]) + skillStateTimeUp;
             if (handPack[i].dept == 3)
             {
                 timeBase += skillFruitTimeUp;
@@ -238,9 +238,10 @@ public partial class mainGame : MonoBehaviour
         nextBallCost0 = false;
         nextVegetableCost0 = false;
 
-        // Keep the played card now, because drawCard during attack can put a different card into
-        // handPack[pos].
+        // Keep the played card and its damage now, because drawCard during attack can put a
+        // different card into handPack[pos].
         card tCard = handPack[pos];
+        int tDamage = trueDamageFactor[pos];
 
         if (handPack[pos].dept2 == 1)
         {
@@ -269,7 +270,7 @@ public partial class mainGame : MonoBehaviour
         int moveType = attack(playerNow, handPack[pos], pos);
 
         // 攻击后添加玩法
-        if (handPack[pos].dept == 4)
+        if (tCard.dept == 4)
         {
             toyCardState = true;
             for (int i = 0; i < 4; i++)
@@ -293,7 +294,7 @@ public partial class mainGame : MonoBehaviour
         {
             toyCardState = false;
         }
-        if (handPack[pos].dept == 5 || (allAnimalState && handPack[pos].type == 0))
+        if (tCard.dept == 5 || (allAnimalState && tCard.type == 0))
         {
             // 所有动物卡
             for (int i = 0; i < 4; i++)
@@ -338,7 +339,7 @@ public partial class mainGame : MonoBehaviour
         }
 
         // 设置大招
-        if (handPack[pos].type == 0 && doubleState != 0 && tCard.id != 11)
+        if (tCard.type == 0 && doubleState != 0 && tCard.id != 11)
         {
             StartCoroutine(waitDouble());
             IEnumerator waitDouble()
@@ -355,7 +356,7 @@ public partial class mainGame : MonoBehaviour
                     IEnumerator destoryItem()
                     {
                         yield return new WaitForSeconds(flyTime);
-                        enemyNow[target].changeBlood(0, trueDamageFactor[pos], -1);
+                        enemyNow[target].changeBlood(0, tDamage, -1);
                         Destroy(banana);
                     }
 
@@ -365,7 +366,7 @@ public partial class mainGame : MonoBehaviour
         }
 
         // Playing a type -1 card refunds energy.
-        if (handPack[pos].type == -1)
+        if (tCard.type == -1)
         {
             changeEnergy(1, skillGarbageEnergy);
         }
@@ -449,12 +450,14 @@ public partial class mainGame : MonoBehaviour
         }
 
         // The hit waits for the bullet. By the time it runs, the effect loop below has finished,
-        // so changes that cases 10 and 15 make to trueDamage are included. This holds for
+        // so changes that cases 10 and 15 make to trueDamage, and the hit count that cases 9 and
+        // 16 set, are included. This holds for
         // waitPlayer with time 0 as well, since WaitForSeconds(0) still yields for one frame.
         IEnumerator wait1(enemy cObject, float time)
         {
             yield return new WaitForSeconds(time);
-            cObject.changeBlood(0, trueDamage, -1);
+            for (int i = 0; i < trueDamageTimes; i++)
+                cObject.changeBlood(0, trueDamage, -1);
         }
         IEnumerator waitPlayer(player cObject, float time)
         {
@@ -610,7 +613,7 @@ public partial class mainGame : MonoBehaviour
                     break;
                 // 召唤攻击
                 case 111:
-                    for (int i2 = 0; i2 < (c.useEffect[1][2] + shortFactorChange2[i]); i2++)
+                    for (int i2 = 0; i2 < (c.useEffect[1][2] + shortFactorChange2[handPos]); i2++)
                     {
                         playerNow.changeBlood(2, trueArmor, bloodChange);
                     }
@@ -657,9 +660,9 @@ public partial class mainGame : MonoBehaviour
                     bool haveNotGood = true;
                     for (int i2 = 0; i2 < 4; i2++)
                     {
-                        if (handPack[i].type != 0 || !allAnimalState)
+                        if (handPack[i2].type != 0 || !allAnimalState)
                         {
-                            if (handPack[i].dept != 5)
+                            if (handPack[i2].dept != 5)
                             {
                                 haveNotGood = false;
                                 break;

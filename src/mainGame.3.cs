@@ -144,12 +144,19 @@ public partial class mainGame : MonoBehaviour
         shopNode.transform.Find("close").GetComponent<Button>().onClick.AddListener(shop.close);
     }
 
+    // The skills of the pool that a roll can still give: not owned, and unlocked at the highest
+    // step.
+    int skillLeftNum()
+    {
+        return tools.constConfig[0].randSkillPool.Distinct().Count(id => !skillPack.Exists(s => s.id == id) && stepNumHigh >= tools.skillConfig[id].unlock * 2);
+    }
+
     //随机生成一个技能
     public skill randomASkill()
     {
-        // If the player already owns as many skills as exist, the first configured skill is copied
-        // and returned instead of rolling.
-        if (skillPack.Count >= tools.skillConfig.Count)
+        // If no skill of the pool is left to give, the first configured skill is copied and
+        // returned instead of rolling.
+        if (skillLeftNum() == 0)
         {
             return (skill)tools.CopyOjbect(tools.skillConfig[0]);
         }
@@ -443,7 +450,7 @@ public partial class mainGame : MonoBehaviour
         {
             Material mat = Resources.Load<Material>("flash");
             // A fresh instance of the flash material is made for the flash step, then the shared
-            // one is put back afterwards.
+            // one is put back and the instance destroyed.
             Material newMat = Instantiate(mat);
             var time1 = Time.time;
             while (Time.time - time1 < 0.3f)
@@ -467,6 +474,7 @@ public partial class mainGame : MonoBehaviour
                 yield return new WaitForEndOfFrame();
             }
             subNode.GetComponent<Image>().material = mat;
+            Destroy(newMat);
             var time4 = Time.time;
             while (Time.time - time4 < 0.75f)
             {
@@ -821,8 +829,9 @@ public partial class mainGame : MonoBehaviour
             GameObject jiantou = tools.setAObject(tools.loadPrefab("twoSide"), chooseNode.transform, new Vector2(-75, 0));
             jiantou.SetActive(false);
             GameObject[] exchangeNode = new GameObject[goodPackNow.Count];
-            // A local mPos is used here, separate from the shop's field. It starts at 0.
-            int mPos = 0;
+            // A local mPos is used here, separate from the shop's field. It starts at -1: no row is
+            // open.
+            int mPos = -1;
             card[] cardss = randomCards(num, randomRatio);
             for (int i = 0; i < num; ++i)
             {
@@ -891,6 +900,7 @@ public partial class mainGame : MonoBehaviour
                                 // path.
                                 addCard(0, c, subNode[ind].transform.position, false);
                                 removeACard(goodPackNow, index);
+                                changeTextColor(false);
                                 GameObject.Destroy(chooseNode);
                                 closeExchange();
 
@@ -942,9 +952,9 @@ public partial class mainGame : MonoBehaviour
             }
             chooseNode.transform.Find("title").GetComponent<Text>().text = "选择" + dNum + "个技能学习";
             skill[] showSkill = new skill[3];
-            // Three distinct skills are rolled only when at least 3 remain unowned. Otherwise all
+            // Three distinct skills are rolled only when at least 3 are left to give. Otherwise all
             // slots show the same single roll.
-            if ((tools.skillConfig.Count - skillPack.Count) >= 3)
+            if (skillLeftNum() >= 3)
             {
                 showSkill[0] = randomASkill();
                 do
@@ -983,11 +993,12 @@ public partial class mainGame : MonoBehaviour
                 subNode[ii].GetComponent<Button>().onClick.AddListener(() =>
                 {
                     // The first pick under double-learn keeps the window open and retitles it for
-                    // the second pick. The same skill can be clicked again.
+                    // the second pick, which must be another skill.
                     addSkill(showSkill[ii], subNode[ii].transform.position, true);
                     if (dState)
                     {
                         dState = false;
+                        subNode[ii].GetComponent<Button>().interactable = false;
                         chooseNode.transform.Find("title").GetComponent<Text>().text = "选择1个技能学习";
                     }
                     else

@@ -92,7 +92,7 @@ public partial class mainGame : MonoBehaviour
                         {
                             pauseGame(-1);
                             haveReborn = true;
-                            ES3.Save<bool>("haveReborn", haveReborn);
+                            ES3.Save<bool>("haveReborn", haveReborn, settings);
                             enemysTrans.GetComponent<RectTransform>().anchoredPosition = new Vector2(enemysTrans.GetComponent<RectTransform>().anchoredPosition.x - 400, enemysTrans.GetComponent<RectTransform>().anchoredPosition.y);
                             Destroy(aks);
                             catchState=false;
@@ -414,8 +414,9 @@ public partial class mainGame : MonoBehaviour
                 showList.Add(i);
             }
         }
-        // showList holds only living enemies. The arrows are hidden at the ends so the index
-        // lookups never go out of range. An index that is not in showList is not handled here.
+        // showList holds only living enemies. The arrows are hidden at the ends, on opening and
+        // after each step, so the index lookups never go out of range. An index that is not in
+        // showList is not handled here.
         if (index == showList[0])
         {
             node2.transform.Find("left").gameObject.SetActive(false);
@@ -429,11 +430,15 @@ public partial class mainGame : MonoBehaviour
         {
             ind = showList[showList.IndexOf(ind) - 1];
             turn(ind);
+            node2.transform.Find("left").gameObject.SetActive(ind != showList[0]);
+            node2.transform.Find("right").gameObject.SetActive(true);
         });
         node2.transform.Find("right").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
         {
             ind = showList[showList.IndexOf(ind) + 1];
             turn(ind);
+            node2.transform.Find("left").gameObject.SetActive(true);
+            node2.transform.Find("right").gameObject.SetActive(ind != showList[showList.Count - 1]);
         });
         node2.transform.Find("yes").GetComponent<UnityEngine.UI.Button>().onClick.AddListener(() =>
         {
@@ -570,37 +575,37 @@ public partial class mainGame : MonoBehaviour
     public void saveBattleMessage()
     {
         haveSaveData = true;
-        ES3.Save<bool>("haveSaveData", haveSaveData);
-        ES3.Save<int>("streetNum", streetNum);
-        ES3.Save<int>("roadNum", roadNum);
-        ES3.Save<player.Attr>("playerNow", playerNow.attr);
-        ES3.Save<int>("stepNumNow", stepNumNow);
-        ES3.Save<List<int>>("randCommonEnemyArray", randCommonEnemyArray);
-        ES3.Save<List<int>>("randBossEnemyArray", randBossEnemyArray);
-        ES3.Save<List<int>>("randEvent", randEvent);
+        ES3.Save<bool>("haveSaveData", haveSaveData, settings);
+        ES3.Save<int>("streetNum", streetNum, settings);
+        ES3.Save<int>("roadNum", roadNum, settings);
+        ES3.Save<player.Attr>("playerNow", playerNow.attr, settings);
+        ES3.Save<int>("stepNumNow", stepNumNow, settings);
+        ES3.Save<List<int>>("randCommonEnemyArray", randCommonEnemyArray, settings);
+        ES3.Save<List<int>>("randBossEnemyArray", randBossEnemyArray, settings);
+        ES3.Save<List<int>>("randEvent", randEvent, settings);
         List<int[]> goodIdList = new List<int[]>();
         for (int i = 0; i < goodPackNow.Count; i++)
         {
             goodIdList.Add(new int[] { goodPackNow[i].id, (goodPackNow[i].haveUp ? 1 : 0) });
         }
-        ES3.Save<List<int[]>>("goodPackNow", goodIdList);
+        ES3.Save<List<int[]>>("goodPackNow", goodIdList, settings);
         List<int[]> badIdList = new List<int[]>();
         for (int i = 0; i < badPackNow.Count; i++)
         {
             badIdList.Add(new int[] { badPackNow[i].id, 0 });
         }
-        ES3.Save<List<int[]>>("badPackNow", badIdList);
+        ES3.Save<List<int[]>>("badPackNow", badIdList, settings);
         List<int> skillIdList = new List<int>();
         for (int i = 0; i < skillPack.Count; i++)
         {
             skillIdList.Add(skillPack[i].id);
         }
-        ES3.Save<List<int>>("skillPack", skillIdList);
-        ES3.Save<int>("coin", coin);
-        ES3.Save<int>("buffDamage", buffDamage);
-        ES3.Save<int>("randCommonNow", randCommonNow);
-        ES3.Save<int>("randBossNow", randBossNow);
-        ES3.Save<int>("randEventNow", randEventNow);
+        ES3.Save<List<int>>("skillPack", skillIdList, settings);
+        ES3.Save<int>("coin", coin, settings);
+        ES3.Save<int>("buffDamage", buffDamage, settings);
+        ES3.Save<int>("randCommonNow", randCommonNow, settings);
+        ES3.Save<int>("randBossNow", randBossNow, settings);
+        ES3.Save<int>("randEventNow", randEventNow, settings);
     }
     public void pauseButton()
     {
@@ -802,7 +807,7 @@ public partial class mainGame : MonoBehaviour
     /// <summary>
     /// With useIE true, callback runs when the ad closes, whether or not it was watched to the end.
     /// With false, it runs right after PlayAd. The SDK's closed listener is replaced on each call,
-    /// so only the latest callback fires.
+    /// by an empty one with false, so only the latest callback fires.
     /// </summary>
     public bool playAds(adsCall callback, adsCall2 callback2, bool useIE)
     {
@@ -821,6 +826,7 @@ public partial class mainGame : MonoBehaviour
                 }
                 else
                 {
+                    WindRewardVideoAdvertisement.Instance().SetAdClosedListener(delegate { });
                     callback();
                 }
 
@@ -850,6 +856,7 @@ public partial class mainGame : MonoBehaviour
                 }
                 else
                 {
+                    WindRewardVideoAdvertisement.Instance().SetAdClosedListener(delegate { });
                     callback();
                 }
                 loadAds();

@@ -266,7 +266,7 @@ public partial class mainGame : MonoBehaviour
         {
             endNodeUnlock.SetActive(true);
             stepNumHigh = stepNumHigh + 1;
-            ES3.Save<int>("stepNumHigh", stepNumHigh);
+            ES3.Save<int>("stepNumHigh", stepNumHigh, settings);
             endNodeUnlock.transform.Find("text").GetComponent<Text>().text = "解锁第" + stepNumHigh + "阶段！";
         }
     }
@@ -298,6 +298,7 @@ public partial class mainGame : MonoBehaviour
         public GameObject priceNode;
         public card c;
         public Vector3 nodeV;
+        private Coroutine showing;
 
         public void select()
         {
@@ -307,7 +308,7 @@ public partial class mainGame : MonoBehaviour
             shop.cardNode[ind].transform.DOLocalMove(new Vector2(-340f, 0f), 0.5f);
             shop.cardNode[ind].transform.DOScale(new Vector3(1.5f, 1.5f, 1.5f), 0.5f);
             shop.cardNode[ind].GetComponent<Button>().interactable = false;
-            shop.game.StartCoroutine(showExchange());
+            showing = shop.game.StartCoroutine(showExchange());
             ecn.Find("back").GetComponent<Button>().onClick.RemoveAllListeners();
             ecn.Find("back").GetComponent<Button>().onClick.AddListener(back);
         }
@@ -347,6 +348,7 @@ public partial class mainGame : MonoBehaviour
         private void back()
         {
             shop.game.tools.playAudio("click");
+            shop.game.StopCoroutine(showing);
             shop.jiantou.SetActive(false);
             shop.cardNode[ind].transform.SetParent(shop.shopNode.transform.Find("items"));
             shop.cardNode[ind].transform.DOMove(nodeV, 0.5f);

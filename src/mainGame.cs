@@ -282,7 +282,7 @@ public partial class mainGame : MonoBehaviour
             settings.encryptionPassword = "YOUR_SAVE_PASSWORD";
             // A missing "saveState" key counts as a first run. Every persistent key is written
             // with its default, so the loads in the else branch always have keys to read.
-            if (!ES3.KeyExists("saveState"))
+            if (!ES3.KeyExists("saveState", settings))
             {
                 ES3.Save<int>("saveState", saveState, settings);
                 ES3.Save<bool>("haveSaveData", false, settings);
@@ -299,17 +299,17 @@ public partial class mainGame : MonoBehaviour
             }
             else
             {
-                saveState = ES3.Load<int>("saveState");
-                buffNum = ES3.Load<int[]>("buffNum");
-                guideStep = ES3.Load<int>("guideStep");
-                stepNumHigh = ES3.Load<int>("stepNumHigh");
-                bgmVolume = ES3.Load<float>("bgmVolume");
-                sfxVolume = ES3.Load<float>("sfxVolume");
-                codeDoneList = ES3.Load<List<int[]>>("codeDoneList");
-                isCode = ES3.Load<bool>("isCode");
-                lastDate = ES3.Load<DateTime>("lastDate");
-                adsDiamondTimes = ES3.Load<int>("adsDiamondTimes");
-                haveReborn = ES3.Load<bool>("haveReborn");
+                saveState = ES3.Load<int>("saveState", settings);
+                buffNum = ES3.Load<int[]>("buffNum", settings);
+                guideStep = ES3.Load<int>("guideStep", settings);
+                stepNumHigh = ES3.Load<int>("stepNumHigh", settings);
+                bgmVolume = ES3.Load<float>("bgmVolume", settings);
+                sfxVolume = ES3.Load<float>("sfxVolume", settings);
+                codeDoneList = ES3.Load<List<int[]>>("codeDoneList", settings);
+                isCode = ES3.Load<bool>("isCode", settings);
+                lastDate = ES3.Load<DateTime>("lastDate", settings);
+                adsDiamondTimes = ES3.Load<int>("adsDiamondTimes", settings);
+                haveReborn = ES3.Load<bool>("haveReborn", settings);
             }
 
             // Daily reset. When the saved date is earlier than today, the ad counter and isCode go
@@ -412,7 +412,7 @@ public partial class mainGame : MonoBehaviour
             tools.playAudio("click", false, 1f);
             // Offers to continue only if a run was saved and the guide is past step 2. In every
             // other case the stale flag is cleared and a new run starts.
-            if (ES3.Load<bool>("haveSaveData") && guideStep > 2)
+            if (ES3.Load<bool>("haveSaveData", settings) && guideStep > 2)
             {
                 var node = tools.setAObject(tools.loadPrefab("ask"), transform, new Vector2(0, 0));
                 node.transform.Find("yes").GetComponent<Button>().onClick.AddListener(() =>
@@ -466,19 +466,19 @@ public partial class mainGame : MonoBehaviour
                 //加载数据
                 renewData();
 
-                streetNum = ES3.Load<int>("streetNum");
-                roadNum = ES3.Load<int>("roadNum");
-                playerNow.attr = ES3.Load<player.Attr>("playerNow");
+                streetNum = ES3.Load<int>("streetNum", settings);
+                roadNum = ES3.Load<int>("roadNum", settings);
+                playerNow.attr = ES3.Load<player.Attr>("playerNow", settings);
 
-                stepNumNow = ES3.Load<int>("stepNumNow");
-                randCommonEnemyArray = ES3.Load<List<int>>("randCommonEnemyArray");
-                randBossEnemyArray = ES3.Load<List<int>>("randBossEnemyArray");
-                randCommonNow = ES3.Load<int>("randCommonNow");
-                randBossNow = ES3.Load<int>("randBossNow");
-                randEvent = ES3.Load<List<int>>("randEvent");
-                randEventNow = ES3.Load<int>("randEventNow");
+                stepNumNow = ES3.Load<int>("stepNumNow", settings);
+                randCommonEnemyArray = ES3.Load<List<int>>("randCommonEnemyArray", settings);
+                randBossEnemyArray = ES3.Load<List<int>>("randBossEnemyArray", settings);
+                randCommonNow = ES3.Load<int>("randCommonNow", settings);
+                randBossNow = ES3.Load<int>("randBossNow", settings);
+                randEvent = ES3.Load<List<int>>("randEvent", settings);
+                randEventNow = ES3.Load<int>("randEventNow", settings);
 
-                var js = ES3.Load<List<int[]>>("goodPackNow");
+                var js = ES3.Load<List<int[]>>("goodPackNow", settings);
                 for (int i = 0; i < js.Count; i++)
                 {
                     var c = (card) tools.CopyOjbect(tools.cardConfig[js[i][0]].copy());
@@ -488,14 +488,14 @@ public partial class mainGame : MonoBehaviour
                     goodPackNow.Add(c);
                 }
 
-                var js2 = ES3.Load<List<int[]>>("badPackNow");
+                var js2 = ES3.Load<List<int[]>>("badPackNow", settings);
                 for (int i = 0; i < js2.Count; i++)
                 {
                     var c = (card) tools.CopyOjbect(tools.cardConfig[js2[i][0]].copy());
                     badPackNow.Add(c);
                 }
 
-                var skillInt = ES3.Load<List<int>>("skillPack");
+                var skillInt = ES3.Load<List<int>>("skillPack", settings);
                 for (int i = 0; i < skillInt.Count; i++)
                 {
                     var sk = tools.skillConfig[skillInt[i]];
@@ -503,10 +503,10 @@ public partial class mainGame : MonoBehaviour
                     addSkillEffect(sk);
                 }
 
-                coin = ES3.Load<int>("coin");
+                coin = ES3.Load<int>("coin", settings);
                 mainCoinNum.text = coin + "";
 
-                buffDamage = ES3.Load<int>("buffDamage");
+                buffDamage = ES3.Load<int>("buffDamage", settings);
 
                 // A restored run already has its deck, so the first-fight deck setup below is
                 // skipped.

@@ -2,6 +2,7 @@ using System;
 using System.Collections;
 using System.Linq;
 using System.Reflection;
+using System.Threading.Tasks;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -11,10 +12,12 @@ public class RunTests
     static card Card(mainGame mg, int id) => (card)mg.tools.CopyOjbect(mg.tools.cardConfig[id].copy());
 
     // Puts a card into a hand slot as the game deals one, replacing the slot's node.
-    static void Deal(mainGame mg, int id, int pos)
+    static void Deal(mainGame mg, int id, int pos) => Deal(mg, Card(mg, id), pos);
+
+    static void Deal(mainGame mg, card c, int pos)
     {
         UnityEngine.Object.Destroy(mg.handNode[pos]);
-        mg.drawCard(Card(mg, id), pos);
+        mg.drawCard(c, pos);
     }
 
     [Fact]
@@ -119,6 +122,84 @@ public class RunTests
     }
 
     [Fact]
+    public void WhatFollowsAPlayGoesByThePlayedCardNotTheOneDrawnIntoItsSlot()
+    {
+        var mg = Play.StartRoad(Play.Returning(Play.NewSave()));
+        var enemy = mg.enemyNow[0];
+        enemy.attr.bloodNow = enemy.attr.bloodMax = 999;
+        // A toy whose play draws a state card into its slot is still the toy just played.
+        var toy = Card(mg, 3003);
+        toy.dept = 4;
+        Deal(mg, toy, 0);
+        mg.playACard(0);
+        Assert.Equal(30001, mg.handPack[0].id);
+        Assert.True(mg.toyCardState);
+        // The double shot hits again with the played card's damage, whatever the pile puts in its
+        // slot: an armour card, then a worry.
+        foreach (var refill in new[] { -4, 20001 })
+        {
+            mg.doubleState = 1;
+            Deal(mg, -1, 2);
+            int damage = mg.trueDamageFactor[2];
+            mg.fightPack.Insert(0, Card(mg, refill));
+            int blood = enemy.attr.bloodNow;
+            Play.Energy(mg, 0);
+            mg.playACard(2);
+            Play.Wait(1.5f);
+            Assert.Equal(blood - 2 * damage, enemy.attr.bloodNow);
+            // A goods card refunds no energy, even with a worry drawn in its place.
+            Assert.True(mg.energyBar.transform.localScale.x < 0.2f);
+        }
+        // A worry refunds energy, whatever card the pile puts in its place.
+        mg.skillGarbageEnergy = 1;
+        Play.Energy(mg, 0);
+        Deal(mg, 20002, 1);
+        mg.playACard(1);
+        Assert.Equal(1 / 5f, mg.energyBar.transform.localScale.x, 3);
+        Play.NoErrors();
+    }
+
+    [Fact]
+    public void EffectRowsHitTheirCountAndReadTheirOwnSlot()
+    {
+        var mg = Play.StartRoad(Play.Returning(Play.NewSave()));
+        var enemy = mg.enemyNow[0];
+        enemy.attr.bloodNow = enemy.attr.bloodMax = 999;
+        // The basketball hits three times.
+        Deal(mg, 1002, 0);
+        int damage = mg.trueDamageFactor[0];
+        mg.playACard(0);
+        Play.Wait(1f);
+        Assert.Equal(999 - 3 * damage, enemy.attr.bloodNow);
+        // A summon row repeats once more for its own slot's short bonus.
+        var summon = Card(mg, -4);
+        summon.useEffect = new[] { new[] { 0, 111, 2, 3 }, new[] { 0, 11, 1, 0 } };
+        Deal(mg, summon, 2);
+        mg.shortFactorChange2[2] = 1;
+        int armour = mg.playerNow.attr.armorNow, each = mg.trueArmorFactor[2];
+        mg.playACard(2);
+        Assert.Equal(armour + 2 * each, mg.playerNow.attr.armorNow);
+        // The energy row fills the bar only when every hand card is an animal.
+        card Energy()
+        {
+            var c = Card(mg, 5000);
+            c.useEffect = new[] { new[] { 0, 119, 0, 0 } };
+            return c;
+        }
+        foreach (var (second, full) in new[] { (-1, 0f), (5000, 1f) })
+        {
+            Deal(mg, 5000, 0);
+            Deal(mg, second, 1);
+            Deal(mg, 5000, 2);
+            Deal(mg, Energy(), 3);
+            Play.Energy(mg, 0);
+            mg.playACard(3);
+            Assert.Equal(full, mg.energyBar.transform.localScale.x, 3);
+        }
+        Play.NoErrors();
+    }
+
+    [Fact]
     public void TheBookCardFliesBackAndIsPlayedAgainFree()
     {
         var mg = Play.StartRoad(Play.Returning(Play.NewSave()));
@@ -191,6 +272,14 @@ public class RunTests
         Assert.Equal(1, mg.target);
         Play.Click("changeTargetButton");
         Assert.Equal(0, mg.target);
+        // The enemies' introduction steps through them, each arrow hidden at its end.
+        Assert.True(Host.Click(mg.enemyNow[0].transform.Find("player").gameObject));
+        Assert.Null(Program.Find("enemyMessage(Clone)/left"));
+        Play.Click("enemyMessage(Clone)/right");
+        Assert.Null(Program.Find("enemyMessage(Clone)/right"));
+        Play.Click("enemyMessage(Clone)/left");
+        Assert.Null(Program.Find("enemyMessage(Clone)/left"));
+        Play.Click("enemyMessage(Clone)/yes");
         Play.Click("speedButtonNode");
         Assert.Equal(0.5f, Time.timeScale);
         Play.Click("speedButtonNode");
@@ -285,7 +374,12 @@ public class RunTests
     [Fact]
     public void CaughtWithAnAdPushesTheEnemiesBack()
     {
-        var mg = Play.StartRoad(Play.Returning(Play.NewSave()));
+        var mg = Play.Returning(Play.NewSave());
+        // A home-screen ad watched first gives its reward once only.
+        Play.AdReady();
+        Play.Click("startNode/step1/mainAdsButton");
+        Play.Wait(0.1f);
+        Play.StartRoad(mg);
         mg.enemysTrans.GetComponent<RectTransform>().anchoredPosition = mg.playerNow.GetComponent<RectTransform>().anchoredPosition;
         Play.Until(() => Program.Find("ask(Clone)/yes") != null, 2);
         Play.AdReady();
@@ -294,6 +388,8 @@ public class RunTests
         Assert.True(mg.haveReborn);
         Assert.InRange(mg.enemysTrans.GetComponent<RectTransform>().anchoredPosition.x, x - 400, x - 399);
         Assert.Equal(1f, Time.timeScale);
+        Play.Wait(0.1f);
+        Assert.Equal(1, mg.adsDiamondTimes);
     }
 
     [Fact]
@@ -450,8 +546,10 @@ public class RunTests
         mg.enemyNow[0].changeBlood(5, 999);
         Assert.True(Play.Until(() => Program.Find("chooseCard(Clone)/skill(Clone)") != null, 10));
         Assert.Contains("chooseCard(Clone)/title: 选择1个技能学习", Play.Screen);
-        // Two choices, or three once the double-learn skill is among them.
-        for (int i = 0; i < 3 && Program.Find("chooseCard(Clone)/skill(Clone)") != null; i++) Play.Click("chooseCard(Clone)/skill(Clone)");
+        // Two choices, or three once the double-learn skill is among them; a skill picked once
+        // can't be picked again.
+        for (int i = 0; i < 3 && Program.Find("chooseCard(Clone)/skill(Clone)") != null; i++)
+            Play.Click(Play.Screen.Split('\n').First(l => l.StartsWith("chooseCard(Clone)/skill(Clone)") && l.EndsWith(" [button]"))[..^" [button]".Length]);
         Assert.InRange(mg.skillPack.Count, skills + 2, skills + 3);
         Assert.True(Host.Click(Building(mg, "休息室").gameObject));
         Assert.True(Play.Until(() => mg.startState, 20));
@@ -462,7 +560,7 @@ public class RunTests
     }
 
     [Fact]
-    public void ACardChoiceSwapsTheOfferedCardForOneOfTheDeck()
+    public void ACardChoiceSwapsTheOfferedCardForOneOfTheDeckAndASkillChoiceOffersWhatIsLeft()
     {
         var mg = Play.Returning(Play.NewSave());
         mg.goodPackNow.Add(Card(mg, -1));
@@ -473,6 +571,16 @@ public class RunTests
         Play.Click("chooseCard(Clone)/exchange/card(Clone)");
         Assert.Equal(offered, mg.goodPackNow.Single().cardName);
         Assert.DoesNotContain("chooseCard(Clone)", Play.Screen);
+        Assert.Equal(new Color(0, 0, 0, 1), mg.mainCoinNum.color);
+
+        // Two skills are left to learn at this step, though more are unowned: the choice offers
+        // one of them, and once both are learned a draw still ends.
+        var learnable = mg.tools.skillConfig.Values.Where(s => s.unlock == 0).ToList();
+        mg.skillPack = learnable.Skip(2).ToList();
+        Assert.True(Task.Run(() => mg.chooseACard(3, 1, () => { }, 1)).Wait(5000));
+        Assert.Contains(Program.Find("chooseCard(Clone)/skill(Clone)").GetComponent<skill>().skillName, learnable.Take(2).Select(s => s.skillName));
+        mg.skillPack = learnable;
+        Assert.True(Task.Run(() => mg.randomASkill()).Wait(5000));
     }
 
     [Fact]
