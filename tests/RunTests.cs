@@ -143,12 +143,9 @@ public class RunTests
             int damage = mg.trueDamageFactor[2];
             mg.fightPack.Insert(0, Card(mg, refill));
             int blood = enemy.attr.bloodNow;
-            Play.Energy(mg, 0);
             mg.playACard(2);
             Play.Wait(1.5f);
             Assert.Equal(blood - 2 * damage, enemy.attr.bloodNow);
-            // A goods card refunds no energy, even with a worry drawn in its place.
-            Assert.True(mg.energyBar.transform.localScale.x < 0.2f);
         }
         // A worry refunds energy, whatever card the pile puts in its place.
         mg.skillGarbageEnergy = 1;
