@@ -38,7 +38,7 @@ public class Tools : MonoBehaviour
     public int[] randSkillPool;
 
     // Building ids offered after a road beside 1, 2, 3 and 5: rest, event and shop.
-    public int[] configI = { -1, 0, 4 };
+    public int[] extraBuildIds = { -1, 0, 4 };
 
     //图集
     public SpriteAtlas cardImage;
@@ -250,7 +250,7 @@ public class Tools : MonoBehaviour
 
 
     //深度复制类
-    public object CopyOjbect(object obj)
+    public object CopyObject(object obj)
     {
         if (obj == null) return null;
 
@@ -282,7 +282,7 @@ public class Tools : MonoBehaviour
                     }
                     else
                     {
-                        v2.SetValue(target, CopyOjbect(v3));
+                        v2.SetValue(target, CopyObject(v3));
                     }
                 }
                 else if (temp1.MemberType == System.Reflection.MemberTypes.Property)
@@ -301,7 +301,7 @@ public class Tools : MonoBehaviour
                             }
                             else
                             {
-                                v9.SetValue(target, CopyOjbect(v3), null);
+                                v9.SetValue(target, CopyObject(v3), null);
                             }
                         }
                         catch (Exception)

@@ -53,14 +53,14 @@ public class enemy : player
     public float trueAttackSpeed;
 
     /// <summary>
-    /// ee supplies the template. attr comes from a copy made by CopyOjbect, and the other fields
+    /// ee supplies the template. attr comes from a copy made by CopyObject, and the other fields
     /// are read from ee directly.
     /// </summary>
     public void initEnemy(enemy ee,mainGame m,int ind)
     {
         initObject();
         mg = m;
-        enemy e = (enemy)mg.tools.CopyOjbect(ee);
+        enemy e = (enemy)mg.tools.CopyObject(ee);
         this.attr = e.attr;
         this.type = ee.type;
         // Random.Range with ints excludes the upper bound, so attackSpeed is one of 4, 8, 12, 16
@@ -167,7 +167,7 @@ public class enemy : player
                     giveWorryNum +=effect[i][2];
                     break;
                 case 14:for(int j=0;j<effect[i][1];j++)
-                    { card cc = (card)mg.tools.CopyOjbect(mg.tools.cardConfig[mg.tools.constConfig[0].randWorryPool[Random.Range(0, mg.tools.constConfig[0].randWorryPool.Length)]].copy());
+                    { card cc = (card)mg.tools.CopyObject(mg.tools.cardConfig[mg.tools.constConfig[0].randWorryPool[Random.Range(0, mg.tools.constConfig[0].randWorryPool.Length)]].copy());
                      mg.fightPack.Add(cc);
                     }
                     mg.fightPack = mg.tools.RandomSortList(mg.fightPack);
@@ -185,7 +185,7 @@ public class enemy : player
                 case 19: mg.playerNow.giveDamageMax = effect[i][1];//增伤害上限
                     showTalk(19, 2, 1); break;
                 case 20: for(int j=0;j<effect[i][1];j++)
-                    { card cc = (card)mg.tools.CopyOjbect(mg.tools.cardConfig[29999].copy());
+                    { card cc = (card)mg.tools.CopyObject(mg.tools.cardConfig[29999].copy());
                      mg.fightPack.Add(cc);
                     }
                     mg.fightPack = mg.tools.RandomSortList<card>(mg.fightPack);
@@ -276,7 +276,7 @@ public class enemy : player
                     {
                         giveWorrySch = 0;
                     for(int i=0;i<giveWorryNum;i++)
-                    { card cc = (card)mg.tools.CopyOjbect(mg.tools.cardConfig[mg.tools.constConfig[0].randWorryPool[Random.Range(0, mg.tools.constConfig[0].randWorryPool.Length)]].copy());
+                    { card cc = (card)mg.tools.CopyObject(mg.tools.cardConfig[mg.tools.constConfig[0].randWorryPool[Random.Range(0, mg.tools.constConfig[0].randWorryPool.Length)]].copy());
                          mg.fightPack.Add(cc);
                         }
                         mg.fightPack = mg.tools.RandomSortList(mg.fightPack);
@@ -292,7 +292,7 @@ public class enemy : player
                     giveHeavySch = 0;
                     for (int i = 0; i < giveHeavyNum; i++)
                     {
-                        card cc = (card)mg.tools.CopyOjbect(mg.tools.cardConfig[29999].copy());
+                        card cc = (card)mg.tools.CopyObject(mg.tools.cardConfig[29999].copy());
                         mg.fightPack.Add(cc);
                     }
                     mg.fightPack = mg.tools.RandomSortList(mg.fightPack);

@@ -146,7 +146,7 @@ public partial class mainGame : MonoBehaviour
                     break;
                 case 4:
                     var randWorryId = tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)];
-                    card w = (card)tools.CopyOjbect(tools.cardConfig[randWorryId].copy());
+                    card w = (card)tools.CopyObject(tools.cardConfig[randWorryId].copy());
                     addCard(1, w, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)));
                     haveCost = true;
                     break;
@@ -175,7 +175,7 @@ public partial class mainGame : MonoBehaviour
                         break;
                     case 6:
                         var randWorryId = tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)];
-                        card w = (card)tools.CopyOjbect(tools.cardConfig[randWorryId].copy());
+                        card w = (card)tools.CopyObject(tools.cardConfig[randWorryId].copy());
                         addCard(1, w, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)));
                         break;
                     case 7:
@@ -209,14 +209,14 @@ public partial class mainGame : MonoBehaviour
                         else
                         {
                             var randWorryId0 = tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)];
-                            card w0 = (card)tools.CopyOjbect(tools.cardConfig[randWorryId0].copy());
+                            card w0 = (card)tools.CopyObject(tools.cardConfig[randWorryId0].copy());
                             addCard(1, w0, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)));
                         }
                         break;
                     case 15:
                         addSkill(randomASkill(), new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)));
                         var randWorryId1 = tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)];
-                        card w1 = (card)tools.CopyOjbect(tools.cardConfig[randWorryId1].copy());
+                        card w1 = (card)tools.CopyObject(tools.cardConfig[randWorryId1].copy());
                         addCard(1, w1, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)));
                         break;
                     case 16:
@@ -234,7 +234,7 @@ public partial class mainGame : MonoBehaviour
                     case 20:
                         showAllCard(1, 1, delegate
                         {
-                            card w2 = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
+                            card w2 = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
                             addCard(0, w2, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)));
                         });
                         break;

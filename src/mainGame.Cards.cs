@@ -158,7 +158,7 @@ public partial class mainGame : MonoBehaviour
         // returned instead of rolling.
         if (skillLeftNum() == 0)
         {
-            return (skill)tools.CopyOjbect(tools.skillConfig[0]);
+            return (skill)tools.CopyObject(tools.skillConfig[0]);
         }
         int sId;
         // A candidate is rejected if it is already owned, or if the highest step reached is below
@@ -189,7 +189,7 @@ public partial class mainGame : MonoBehaviour
             sId = tools.constConfig[0].randSkillPool[UnityEngine.Random.Range(0, tools.constConfig[0].randSkillPool.Length)];
         } while (same(sId));
         // A copy is returned, so changes to the player's skill never touch the config entry.
-        return (skill)tools.CopyOjbect(tools.skillConfig[sId]);
+        return (skill)tools.CopyObject(tools.skillConfig[sId]);
     }
 
     //展示牌堆
@@ -395,7 +395,7 @@ public partial class mainGame : MonoBehaviour
                             newCardNode.transform.localScale = new Vector2(1.5f, 1.5f);
                             // The preview is a separate copy marked upgraded, so cancelling leaves
                             // the real card untouched.
-                            card newC = (card)tools.CopyOjbect(goodPackNow[ind].copy());
+                            card newC = (card)tools.CopyObject(goodPackNow[ind].copy());
                             newC.haveUp = true;
                             newCardNode.GetComponent<card>().initCard(newC, this);
                             upNode.transform.Find("yes").GetComponent<Button>().onClick.AddListener(() =>

@@ -566,7 +566,7 @@ public partial class mainGame : MonoBehaviour
         int so = 0;
         while (so < num)
         {
-            cards[ind] = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
+            cards[ind] = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
             if (IE()) { continue; }
             so += 1;
         }

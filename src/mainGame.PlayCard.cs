@@ -526,7 +526,7 @@ public partial class mainGame : MonoBehaviour
                     if (noGarbageState && c.dept == 6) break;
                     moveType = 1;
                     // Here baseChange is used as a card id in cardConfig.
-                    drawCard((card)tools.CopyOjbect(tools.cardConfig[baseChange].copy()), handPos);
+                    drawCard((card)tools.CopyObject(tools.cardConfig[baseChange].copy()), handPos);
                     break;
                 case 101:
                     moveType = 4;
@@ -630,7 +630,7 @@ public partial class mainGame : MonoBehaviour
                     break;
                 // 立即摸取
                 case 114:
-                    card tCard2 = (card)tools.CopyOjbect(tools.cardConfig[baseChange].copy());
+                    card tCard2 = (card)tools.CopyObject(tools.cardConfig[baseChange].copy());
                     fightPack.Add(tCard2);
                     fightPack = tools.RandomSortList(fightPack);
                     renewNextCard();
@@ -651,7 +651,7 @@ public partial class mainGame : MonoBehaviour
                     break;
                 // 直接摸取随机玩具卡
                 case 117:
-                    card tCard4 = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randToyPool[UnityEngine.Random.Range(0, tools.constConfig[0].randToyPool.Length)]].copy());
+                    card tCard4 = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randToyPool[UnityEngine.Random.Range(0, tools.constConfig[0].randToyPool.Length)]].copy());
                     tCard4.useCostBase[0] = tCard4.useCostBase[1] = 0;
                     drawCard(tCard4, handPos);
                     moveType = 3;
@@ -712,7 +712,7 @@ public partial class mainGame : MonoBehaviour
                     if (noiseNum == 0)
                     {
                         moveType = 1;
-                        drawCard((card)tools.CopyOjbect(tools.cardConfig[10000].copy()), handPos);
+                        drawCard((card)tools.CopyObject(tools.cardConfig[10000].copy()), handPos);
                     }
                     noiseNum += baseChange;
                     setHandMoveFactor();
@@ -790,7 +790,7 @@ public partial class mainGame : MonoBehaviour
                     }
                     else
                     {
-                        card tCard7 = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)]].copy());
+                        card tCard7 = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)]].copy());
                         drawCard(tCard7, handPos);
                     }
                     break;
@@ -813,7 +813,7 @@ public partial class mainGame : MonoBehaviour
                     break;
                 case 135:
                     moveType = 3;
-                    card tCard8 = (card)tools.CopyOjbect(tools.cardConfig[baseChange].copy());
+                    card tCard8 = (card)tools.CopyObject(tools.cardConfig[baseChange].copy());
                     drawCard(tCard8, handPos);
                     break;
                 case 136:
@@ -831,7 +831,7 @@ public partial class mainGame : MonoBehaviour
                     else
                     {
                         moveType = 1;
-                        card tCard9 = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)]].copy());
+                        card tCard9 = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randWorryPool[UnityEngine.Random.Range(0, tools.constConfig[0].randWorryPool.Length)]].copy());
                         drawCard(tCard9, handPos);
                     }
                     break;
@@ -913,7 +913,7 @@ public partial class mainGame : MonoBehaviour
         }
         if (ifHave)
         {
-            card tCard = (card)tools.CopyOjbect(tools.cardConfig[id].copy());
+            card tCard = (card)tools.CopyObject(tools.cardConfig[id].copy());
             tCard.stateTimeBase = tCard.stateTimeNow = tTime;
             tCard.useEffect[0][2] = num * tools.cardConfig[id].effect[0][2];
             drawCard(tCard, handPos);

@@ -96,7 +96,7 @@ public partial class mainGame : MonoBehaviour {
         else {
             // With the start-noise skill, slot 3 gets a copy of config card 10000 instead of a
             // pack card, so the pack is drawn from one card less.
-            drawCard((card) tools.CopyOjbect(tools.cardConfig[10000].copy()), 3);
+            drawCard((card) tools.CopyObject(tools.cardConfig[10000].copy()), 3);
             noiseNum += skillStartNoise;
             setHandMoveFactor();
         }
@@ -225,7 +225,7 @@ public partial class mainGame : MonoBehaviour {
     /// Checks for a full hand in which every card has dept2 2. Any other card stops the check, and
     /// nothing fires.
     /// </summary>
-    IEnumerator fxb() {
+    IEnumerator checkCombo() {
         yield return new WaitForSeconds(0.5f);
         // The hand is emptied once the battle is over.
         if (!startState) {
@@ -400,11 +400,11 @@ public partial class mainGame : MonoBehaviour {
             tools.loadBlack(delegate {
                 int buildNum = 2;
                 randEndBuild = new int[] { 1, 2, 3, 5 };
-                for (int i = 0; i < tools.configI.Length; i++) {
-                    // Each configI entry is inserted into the base building list and raises
+                for (int i = 0; i < tools.extraBuildIds.Length; i++) {
+                    // Each extraBuildIds entry is inserted into the base building list and raises
                     // buildNum. buildNum starts at 2 although four ids are listed, so only the
                     // first buildNum entries after shuffling get a node.
-                    randEndBuild = ArrayInsert(randEndBuild, tools.configI[i], tools.configI[i]);
+                    randEndBuild = ArrayInsert(randEndBuild, tools.extraBuildIds[i], tools.extraBuildIds[i]);
                     buildNum++;
                 }
 

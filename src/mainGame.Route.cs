@@ -200,8 +200,8 @@ public partial class mainGame : MonoBehaviour
             {
                 // Cards are copied from the config entry before adding, so the config template
                 // itself is not handed to the pack.
-                addCard(0, (card)tools.CopyOjbect(tools.cardConfig[array[0]].copy()), (Vector2)array2[0].transform.position, false);
-                addCard(0, (card)tools.CopyOjbect(tools.cardConfig[array[1]].copy()), (Vector2)array2[1].transform.position, false);
+                addCard(0, (card)tools.CopyObject(tools.cardConfig[array[0]].copy()), (Vector2)array2[0].transform.position, false);
+                addCard(0, (card)tools.CopyObject(tools.cardConfig[array[1]].copy()), (Vector2)array2[1].transform.position, false);
                 addSkill(tools.skillConfig[num], (Vector2)gameObject3.transform.position, false);
                 // runPoint must run before pauseGame(-1) so the road's enemy list and fight
                 // deck exist when play resumes.
@@ -437,7 +437,7 @@ public partial class mainGame : MonoBehaviour
     {
         // Picks a random id from randGoodsPool; Random.Range with int bounds excludes the upper
         // bound, so every index is valid for a non-empty pool.
-        card newCard = (card)tools.CopyOjbect(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
+        card newCard = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
         // The card starts at a random spot up to 400 px left or right and 200 px above or below
         // the screen centre.
         addCard(0, newCard, new Vector2(UnityEngine.Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2), UnityEngine.Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)), true);

@@ -481,7 +481,7 @@ public partial class mainGame : MonoBehaviour
                 var js = ES3.Load<List<int[]>>("goodPackNow", settings);
                 for (int i = 0; i < js.Count; i++)
                 {
-                    var c = (card) tools.CopyOjbect(tools.cardConfig[js[i][0]].copy());
+                    var c = (card) tools.CopyObject(tools.cardConfig[js[i][0]].copy());
                     // Each saved card is stored as [config id, upgraded flag]. A flag of 0 means
                     // not upgraded.
                     c.haveUp = js[i][1] == 0 ? false : true;
@@ -491,7 +491,7 @@ public partial class mainGame : MonoBehaviour
                 var js2 = ES3.Load<List<int[]>>("badPackNow", settings);
                 for (int i = 0; i < js2.Count; i++)
                 {
-                    var c = (card) tools.CopyOjbect(tools.cardConfig[js2[i][0]].copy());
+                    var c = (card) tools.CopyObject(tools.cardConfig[js2[i][0]].copy());
                     badPackNow.Add(c);
                 }
 
@@ -577,14 +577,14 @@ public partial class mainGame : MonoBehaviour
                 //初始化基础卡组
                 for (int i = 1; i < 9; i++)
                 {
-                    goodPackNow.Add((card) tools.CopyOjbect(tools.cardConfig[-i].copy()));
+                    goodPackNow.Add((card) tools.CopyObject(tools.cardConfig[-i].copy()));
                 }
 
                 // Guide players get two extra cards so the tutorial cards are in the deck.
                 if (guideStep < 2)
                 {
-                    goodPackNow.Add((card) tools.CopyOjbect(tools.cardConfig[3008].copy()));
-                    goodPackNow.Add((card) tools.CopyOjbect(tools.cardConfig[44].copy()));
+                    goodPackNow.Add((card) tools.CopyObject(tools.cardConfig[3008].copy()));
+                    goodPackNow.Add((card) tools.CopyObject(tools.cardConfig[44].copy()));
                 }
 
                 for (int i = 0; i < 3; i++)
@@ -612,7 +612,7 @@ public partial class mainGame : MonoBehaviour
                 for (int i = 0; i < stepWorry; i++)
                 {
                     int id = tools.constConfig[0].randWorryPool[Random.Range(0, tools.constConfig[0].randWorryPool.Length)];
-                    card c = (card) tools.CopyOjbect(tools.cardConfig[id].copy());
+                    card c = (card) tools.CopyObject(tools.cardConfig[id].copy());
                     addCard(1, c,
                         new Vector2(Random.Range(-400 + Screen.width / 2, 400 + Screen.width / 2),
                             Random.Range(-200 + Screen.height / 2, 200 + Screen.height / 2)), true);
@@ -1049,7 +1049,7 @@ public partial class mainGame : MonoBehaviour
             catch
             {
             }
-            StartCoroutine(fxb());
+            StartCoroutine(checkCombo());
 
 
             handNode[pos].GetComponent<Button>().onClick.AddListener(() =>

@@ -84,7 +84,7 @@ public class player : MonoBehaviour
 
         // Copies the template so the attr changes below do not touch the shared prefab data passed
         // in as pp.
-        player p = (player)m.tools.CopyOjbect(pp);
+        player p = (player)m.tools.CopyObject(pp);
 
         attr = p.attr;
         // Every run starts at full health; bloodMax defaults to 80 in Attr unless the copied
@@ -561,7 +561,7 @@ public class player : MonoBehaviour
                         });
                         node.transform.Find("no").GetComponent<Button>().onClick.AddListener(delegate ()
                         {
-                            qf();
+                            die();
                             mg.tools.playAudio("click");
                             mg.pauseGame(-1);
                             Destroy(node);
@@ -569,7 +569,7 @@ public class player : MonoBehaviour
                     }
                     else
                     {
-                        qf();
+                        die();
                     }
                 }
             }
@@ -728,7 +728,7 @@ public class player : MonoBehaviour
     /// Puts the player into the defeated state, hides the battle UI and starts the world moving
     /// away; the defeat screen is shown here only outside battle.
     /// </summary>
-    private void qf()
+    private void die()
     {
         state = -1;
         moveState = false;

@@ -9,7 +9,7 @@ using Xunit;
 
 public class RunTests
 {
-    static card Card(mainGame mg, int id) => (card)mg.tools.CopyOjbect(mg.tools.cardConfig[id].copy());
+    static card Card(mainGame mg, int id) => (card)mg.tools.CopyObject(mg.tools.cardConfig[id].copy());
 
     // Puts a card into a hand slot as the game deals one, replacing the slot's node.
     static void Deal(mainGame mg, int id, int pos) => Deal(mg, Card(mg, id), pos);
@@ -416,7 +416,7 @@ public class RunTests
         mg.coin = 1000;
         // Three copies each of the workshop (water bar) and the net bar among eight ids, six of which
         // are offered, so both always are.
-        mg.tools.configI = new[] { 2, 3, 2, 3 };
+        mg.tools.extraBuildIds = new[] { 2, 3, 2, 3 };
         mg.playerNow.attr.bloodNow = 50;
         mg.enemyNow[0].changeBlood(5, 999);
         Assert.False(mg.startState);
@@ -539,7 +539,7 @@ public class RunTests
         Assert.Equal(1, mg.enemyNow.Single().type);
         int skills = mg.skillPack.Count;
         // On road 5 every house reads as the rest room; only the rest itself is offered here.
-        mg.tools.configI = new[] { -1, -1, -1 };
+        mg.tools.extraBuildIds = new[] { -1, -1, -1 };
         mg.enemyNow[0].changeBlood(5, 999);
         Assert.True(Play.Until(() => Program.Find("chooseCard(Clone)/skill(Clone)") != null, 10));
         Assert.Contains("chooseCard(Clone)/title: 选择1个技能学习", Play.Screen);

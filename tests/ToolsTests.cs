@@ -53,11 +53,11 @@ public class ToolsTests
     }
 
     [Fact]
-    public void CopyOjbectMakesACopyTheOriginalDoesNotShare()
+    public void CopyObjectMakesACopyTheOriginalDoesNotShare()
     {
         var tools = Launch();
         var original = tools.cardConfig[24];
-        var copy = (card)tools.CopyOjbect(original);
+        var copy = (card)tools.CopyObject(original);
         Assert.Equal(original.cardName, copy.cardName);
         copy.costBase[0] = 9;
         copy.cardName = "x";
@@ -65,7 +65,7 @@ public class ToolsTests
         Assert.Equal("狂怒", original.cardName);
         var attr = new player.Attr { bloodMax = 50 };
         var p = new player { attr = attr };
-        var pc = (player)tools.CopyOjbect(p);
+        var pc = (player)tools.CopyObject(p);
         pc.attr.bloodMax = 1;
         Assert.Equal(50, attr.bloodMax);
     }
