@@ -105,8 +105,8 @@ public class Tools : MonoBehaviour
         // fails.
         for (int i = 0; i < constConfig[0].voicePool.Length; i++)
         {
-            AudioClip ac = Resources.Load("voice/" + constConfig[0].voicePool[i]) as AudioClip;
-            audioLoad.Add(constConfig[0].voicePool[i], ac);
+            AudioClip clip = Resources.Load("voice/" + constConfig[0].voicePool[i]) as AudioClip;
+            audioLoad.Add(constConfig[0].voicePool[i], clip);
         }
     }
 
@@ -115,27 +115,27 @@ public class Tools : MonoBehaviour
     {
         // Every call adds a new AudioSource. Sound effects remove themselves once the clip length
         // has passed, while looping music stays until the caller destroys the returned source.
-        AudioSource au = gameObject.AddComponent<AudioSource>();
+        AudioSource source = gameObject.AddComponent<AudioSource>();
         // An unknown key throws KeyNotFoundException.
-        au.clip = audioLoad[key];
-        au.loop = isBgm;
+        source.clip = audioLoad[key];
+        source.loop = isBgm;
         // Pitch follows the game speed, so faster play also speeds up the sound.
-        au.pitch = GetComponent<mainGame>().gameTimeScale;
+        source.pitch = GetComponent<mainGame>().gameTimeScale;
         if (isBgm)
         {
             // Volume is multiplied once at start, so later changes to the volume settings do not
             // reach a source that is already playing.
-            au.volume = volume * GetComponent<mainGame>().bgmVolume;
+            source.volume = volume * GetComponent<mainGame>().bgmVolume;
         }
         else
         {
-            au.volume = volume * GetComponent<mainGame>().sfxVolume;
-            Destroy(au, au.clip.length);
+            source.volume = volume * GetComponent<mainGame>().sfxVolume;
+            Destroy(source, source.clip.length);
         }
 
-        au.Play();
+        source.Play();
 
-        return au;
+        return source;
     }
 
     // A sprite from the atlas of an image folder.
@@ -181,15 +181,15 @@ public class Tools : MonoBehaviour
 
             // This puts num[i] in place of the first key[i]. A key that is not found leaves the
             // text unchanged.
-            var temp1 = ori.Split(new string[] { key[i] }, StringSplitOptions.None);
+            var parts = ori.Split(new string[] { key[i] }, StringSplitOptions.None);
 
-            if (temp1.Length > 1)
+            if (parts.Length > 1)
             {
-                ori = temp1[0] + num[i] + string.Join(key[i], temp1, 1, temp1.Length - 1);
+                ori = parts[0] + num[i] + string.Join(key[i], parts, 1, parts.Length - 1);
             }
             else
             {
-                ori = temp1[0];
+                ori = parts[0];
             }
 
         }
@@ -270,38 +270,38 @@ public class Tools : MonoBehaviour
             target = Activator.CreateInstance(type);
             // Only public members are copied. ICloneable values use their own Clone, so an array
             // comes back as a new array that shares the same element objects.
-            foreach (var temp1 in obj.GetType().GetMembers())
+            foreach (var member in obj.GetType().GetMembers())
             {
-                if (temp1.MemberType == System.Reflection.MemberTypes.Field)
+                if (member.MemberType == System.Reflection.MemberTypes.Field)
                 {
-                    var v2 = (System.Reflection.FieldInfo)temp1;
-                    var v3 = v2.GetValue(obj);
-                    if (v3 is ICloneable)
+                    var fieldInfo = (System.Reflection.FieldInfo)member;
+                    var value = fieldInfo.GetValue(obj);
+                    if (value is ICloneable)
                     {
-                        v2.SetValue(target, (v3 as ICloneable).Clone());
+                        fieldInfo.SetValue(target, (value as ICloneable).Clone());
                     }
                     else
                     {
-                        v2.SetValue(target, CopyObject(v3));
+                        fieldInfo.SetValue(target, CopyObject(value));
                     }
                 }
-                else if (temp1.MemberType == System.Reflection.MemberTypes.Property)
+                else if (member.MemberType == System.Reflection.MemberTypes.Property)
                 {
-                    var v9 = (System.Reflection.PropertyInfo)temp1;
+                    var propertyInfo = (System.Reflection.PropertyInfo)member;
                     // Properties without a public setter are skipped. A getter or setter that
                     // throws leaves that property at its default.
-                    if (v9.GetSetMethod(false) != null)
+                    if (propertyInfo.GetSetMethod(false) != null)
                     {
                         try
                         {
-                            var v3 = v9.GetValue(obj, null);
-                            if (v3 is ICloneable)
+                            var value = propertyInfo.GetValue(obj, null);
+                            if (value is ICloneable)
                             {
-                                v9.SetValue(target, (v3 as ICloneable).Clone(), null);
+                                propertyInfo.SetValue(target, (value as ICloneable).Clone(), null);
                             }
                             else
                             {
-                                v9.SetValue(target, CopyObject(v3), null);
+                                propertyInfo.SetValue(target, CopyObject(value), null);
                             }
                         }
                         catch (Exception)

@@ -291,7 +291,7 @@ public partial class mainGame : MonoBehaviour
     private sealed class shopGoods
     {
         public shopState shop;
-        public Transform ecn;
+        public Transform exchangeTrans;
         public int ind;
         public GameObject[] exchangeNode;
         public int cardPriceNum;
@@ -303,14 +303,14 @@ public partial class mainGame : MonoBehaviour
         public void select()
         {
             shop.game.tools.playAudio("click");
-            ecn.gameObject.SetActive(true);
-            shop.cardNode[ind].transform.SetParent(ecn);
+            exchangeTrans.gameObject.SetActive(true);
+            shop.cardNode[ind].transform.SetParent(exchangeTrans);
             shop.cardNode[ind].transform.DOLocalMove(new Vector2(-340f, 0f), 0.5f);
             shop.cardNode[ind].transform.DOScale(new Vector3(1.5f, 1.5f, 1.5f), 0.5f);
             shop.cardNode[ind].GetComponent<Button>().interactable = false;
             showing = shop.game.StartCoroutine(showExchange());
-            ecn.Find("back").GetComponent<Button>().onClick.RemoveAllListeners();
-            ecn.Find("back").GetComponent<Button>().onClick.AddListener(back);
+            exchangeTrans.Find("back").GetComponent<Button>().onClick.RemoveAllListeners();
+            exchangeTrans.Find("back").GetComponent<Button>().onClick.AddListener(back);
         }
 
         private IEnumerator showExchange()
@@ -320,7 +320,7 @@ public partial class mainGame : MonoBehaviour
             for (int i = 0; i < shop.game.goodPackNow.Count; i++)
             {
                 int ind1 = i;
-                exchangeNode[i] = shop.game.tools.setAObject(shop.game.tools.loadPrefab("card"), ecn, new Vector2(115 + 145 * (i % 4), 130 - 180 * (i / 4)));
+                exchangeNode[i] = shop.game.tools.setAObject(shop.game.tools.loadPrefab("card"), exchangeTrans, new Vector2(115 + 145 * (i % 4), 130 - 180 * (i / 4)));
                 exchangeNode[i].GetComponent<card>().initCard(shop.game.goodPackNow[i], shop.game, 0f);
                 exchangeNode[i].transform.localScale = new Vector2(0.7f, 0.7f);
                 exchangeNode[i].GetComponent<Button>().onClick.AddListener(() => exchange(ind1));
@@ -336,7 +336,7 @@ public partial class mainGame : MonoBehaviour
                 shop.jiantou.SetActive(false);
                 shop.game.addCard(0, c, shop.cardNode[ind].transform.position, false);
                 shop.game.removeACard(shop.game.goodPackNow, ind1);
-                ecn.gameObject.SetActive(false);
+                exchangeTrans.gameObject.SetActive(false);
                 Destroy(shop.cardNode[ind]);
                 for (int i = 0; i < exchangeNode.Length; i++)
                 {
@@ -354,7 +354,7 @@ public partial class mainGame : MonoBehaviour
             shop.cardNode[ind].transform.DOMove(nodeV, 0.5f);
             shop.cardNode[ind].transform.DOScale(new Vector3(0.9f, 0.9f, 0.9f), 0.5f);
             shop.cardNode[ind].GetComponent<Button>().interactable = true;
-            ecn.gameObject.SetActive(false);
+            exchangeTrans.gameObject.SetActive(false);
             for (int i = 0; i < exchangeNode.Length; i++)
             {
                 Destroy(exchangeNode[i]);

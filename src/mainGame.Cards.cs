@@ -133,10 +133,10 @@ public partial class mainGame : MonoBehaviour
             // 100, jitter +5 and quality 1: (105 * 1.5) = 157.5, truncated to 157.
             int cardPriceNum = (int)((cardPriceBase + UnityEngine.Random.Range(-10, 11)) * upRatio);
             priceNode.transform.Find("num").GetComponent<Text>().text = cardPriceNum.ToString();
-            Transform ecn = shopNode.transform.Find("exchange");
+            Transform exchangeTrans = shopNode.transform.Find("exchange");
             // One slot per good card is sized from the pack count at open time. Exchange cards are
             // rebuilt on every click from the current goodPackNow.
-            shopGoods goods = new shopGoods { shop = shop, ecn = ecn, ind = ii, exchangeNode = new GameObject[goodPackNow.Count], cardPriceNum = cardPriceNum, priceNode = priceNode, c = c, nodeV = cardNode[ii].transform.position };
+            shopGoods goods = new shopGoods { shop = shop, exchangeTrans = exchangeTrans, ind = ii, exchangeNode = new GameObject[goodPackNow.Count], cardPriceNum = cardPriceNum, priceNode = priceNode, c = c, nodeV = cardNode[ii].transform.position };
             cardNode[ii].GetComponent<Button>().onClick.AddListener(goods.select);
         }
         // Closing the shop restores the text colour and destroys every shop child, including any
@@ -832,14 +832,14 @@ public partial class mainGame : MonoBehaviour
             // A local mPos is used here, separate from the shop's field. It starts at -1: no row is
             // open.
             int mPos = -1;
-            card[] cardss = randomCards(num, randomRatio);
+            card[] choices = randomCards(num, randomRatio);
             for (int i = 0; i < num; ++i)
             {
                 int ii = i;
                 // Cards are centred in 300-unit steps. With 3 cards the x values are -300, 0 and
                 // 300.
                 subNode[ii] = tools.setAObject(tools.loadPrefab("card"), chooseNode.transform, new Vector2(-150 * (num - 1) + ii * 300, 0));
-                card c = cardss[ii];
+                card c = choices[ii];
                 if (skillGetGoodsUp)
                 {
                     c.haveUp = true;
@@ -864,16 +864,16 @@ public partial class mainGame : MonoBehaviour
                 StartCoroutine(show());
                 subNode[ii].GetComponent<Button>().onClick.AddListener(() =>
                 {
-                    Transform ecn = chooseNode.transform.Find("exchange");
+                    Transform exchangeTrans = chooseNode.transform.Find("exchange");
                     void closeExchange()
                     {
-                        foreach (Transform child in ecn)
+                        foreach (Transform child in exchangeTrans)
                         {
                             GameObject.Destroy(child.gameObject);
                         }
                     }
                     Vector3 nodeV = subNode[ind].transform.position;
-                    foreach (Transform child in ecn)
+                    foreach (Transform child in exchangeTrans)
                     {
                         GameObject.Destroy(child.gameObject);
                     }
@@ -888,7 +888,7 @@ public partial class mainGame : MonoBehaviour
                         mPos = ind;
                         for (int k = 0; k < goodPackNow.Count; ++k)
                         {
-                            exchangeNode[k] = tools.setAObject(tools.loadPrefab("card"), ecn, new Vector2(220 + 200 * k, nodeV.y - Screen.height / 2));
+                            exchangeNode[k] = tools.setAObject(tools.loadPrefab("card"), exchangeTrans, new Vector2(220 + 200 * k, nodeV.y - Screen.height / 2));
                             int index = k;
                             exchangeNode[k].transform.localScale = new Vector2(0.9f, 0.9f);
                             exchangeNode[k].GetComponent<card>().initCard(goodPackNow[k], this, -1);
@@ -914,7 +914,7 @@ public partial class mainGame : MonoBehaviour
                             jiantou.GetComponent<DOTweenAnimation>().DORestart();
                         }
                         StartCoroutine(delayShow());
-                        ecn.DOMove(new Vector3(ecn.position.x, nodeV.y, ecn.position.z), 0.5f).onComplete = () =>
+                        exchangeTrans.DOMove(new Vector3(exchangeTrans.position.x, nodeV.y, exchangeTrans.position.z), 0.5f).onComplete = () =>
                         {
                             IEnumerator closeShow()
                             {
@@ -929,8 +929,8 @@ public partial class mainGame : MonoBehaviour
             chooseNode.transform.Find("back").GetComponent<Button>().onClick.AddListener(() =>
             {
                 jiantou.SetActive(false);
-                Transform ecn = chooseNode.transform.Find("exchange");
-                foreach (Transform child in ecn)
+                Transform exchangeTrans = chooseNode.transform.Find("exchange");
+                foreach (Transform child in exchangeTrans)
                 {
                     GameObject.Destroy(child.gameObject);
                 }

@@ -80,9 +80,9 @@ public partial class mainGame : MonoBehaviour
                     } while (gameTimeScale != 1);
                     catchState = true;
                     pauseGame(1);
-                    GameObject aks = tools.setAObject(tools.loadPrefab("ask"), this.transform, new Vector2(0, 0));
-                    aks.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text = "你被抓住了！观看广告可以将敌人弹开，是否要观看广告？";
-                    aks.transform.Find("yes").GetComponent<Button>().onClick.AddListener(() =>
+                    GameObject askNode = tools.setAObject(tools.loadPrefab("ask"), this.transform, new Vector2(0, 0));
+                    askNode.transform.Find("name").GetComponent<UnityEngine.UI.Text>().text = "你被抓住了！观看广告可以将敌人弹开，是否要观看广告？";
+                    askNode.transform.Find("yes").GetComponent<Button>().onClick.AddListener(() =>
                     {
                         tools.playAudio("click", false, 1);
                         // Passing false means the reward runs as soon as the ad starts rather than
@@ -94,19 +94,19 @@ public partial class mainGame : MonoBehaviour
                             haveReborn = true;
                             ES3.Save<bool>("haveReborn", haveReborn, settings);
                             enemysTrans.GetComponent<RectTransform>().anchoredPosition = new Vector2(enemysTrans.GetComponent<RectTransform>().anchoredPosition.x - 400, enemysTrans.GetComponent<RectTransform>().anchoredPosition.y);
-                            Destroy(aks);
+                            Destroy(askNode);
                             catchState=false;
                         }, () =>
                         {
 
                         }, false);
                     });
-                    aks.transform.Find("no").GetComponent<Button>().onClick.AddListener(() =>
+                    askNode.transform.Find("no").GetComponent<Button>().onClick.AddListener(() =>
                     {
                         pauseGame(-1);
                         tools.playAudio("click", false, 1);
                         getCaught();
-                        Destroy(aks);
+                        Destroy(askNode);
                     });
 
                 }//没复活
@@ -382,8 +382,8 @@ public partial class mainGame : MonoBehaviour
         GameObject node1 = tools.setAObject(tools.loadPrefab("smallTips"), this.transform, new Vector2(0, 270));
         node1.GetComponent<CanvasGroup>().alpha = 1;
         node1.transform.Find("text").GetComponent<Text>().text = s;
-        StartCoroutine(IE());
-        IEnumerator IE()
+        StartCoroutine(fadeOut());
+        IEnumerator fadeOut()
         {
             yield return new WaitForSeconds(1.5f);
             node1.GetComponent<CanvasGroup>().DOFade(0, 0.5f);
@@ -562,13 +562,13 @@ public partial class mainGame : MonoBehaviour
         // 0 to 99: at or under qualityRatio[1] wants quality 2, at or under qualityRatio[0] wants
         // quality 1, otherwise quality 0. ind only advances on acceptance. If the pool cannot
         // satisfy a roll, the loop keeps retrying.
-        bool IE() { if (stepNumHigh < cards[ind].unlock * 2) { return true; }; for (int i = 0; i < ind; i++) { if (cards[ind].id == cards[i].id) { return true; } }; int ab = UnityEngine.Random.Range(0, 100); if (ab <= qualityRatio[1]) { if (cards[ind].quality == 2) { ind++; return false; } return true; }; if (ab <= qualityRatio[0]) { if (cards[ind].quality == 1) { ind++; return false; } return true; }; if (cards[ind].quality == 0) { ind++; return false; } return true; };
-        int so = 0;
-        while (so < num)
+        bool rejectDraw() { if (stepNumHigh < cards[ind].unlock * 2) { return true; }; for (int i = 0; i < ind; i++) { if (cards[ind].id == cards[i].id) { return true; } }; int roll = UnityEngine.Random.Range(0, 100); if (roll <= qualityRatio[1]) { if (cards[ind].quality == 2) { ind++; return false; } return true; }; if (roll <= qualityRatio[0]) { if (cards[ind].quality == 1) { ind++; return false; } return true; }; if (cards[ind].quality == 0) { ind++; return false; } return true; };
+        int drawn = 0;
+        while (drawn < num)
         {
             cards[ind] = (card)tools.CopyObject(tools.cardConfig[tools.constConfig[0].randGoodsPool[UnityEngine.Random.Range(0, tools.constConfig[0].randGoodsPool.Length)]].copy());
-            if (IE()) { continue; }
-            so += 1;
+            if (rejectDraw()) { continue; }
+            drawn += 1;
         }
         return cards;
     }
@@ -680,13 +680,13 @@ public partial class mainGame : MonoBehaviour
             tools.playAudio("click", false, 1);
             // The code must be exactly 8 characters. int.Parse throws on any character that is not
             // a digit.
-            char[] hd = settingNode.transform.Find("code").GetComponent<InputField>().text.ToCharArray();
-            if (hd.Length == 8)
+            char[] codeChars = settingNode.transform.Find("code").GetComponent<InputField>().text.ToCharArray();
+            if (codeChars.Length == 8)
             {
-                int[] gf = new int[8];
+                int[] digits = new int[8];
                 for (int i = 0; i < 8; i++)
                 {
-                    gf[i] = int.Parse(hd[i].ToString());
+                    digits[i] = int.Parse(codeChars[i].ToString());
                 }
                 bool have = false;
                 // have becomes true only when all 8 digits match a code that was already used.
@@ -694,7 +694,7 @@ public partial class mainGame : MonoBehaviour
                 {
                     for (int j = 0; j < 8; j++)
                     {
-                        if (gf[j] != codeDoneList[i][j])
+                        if (digits[j] != codeDoneList[i][j])
                         {
                             break;
                         }
@@ -708,7 +708,7 @@ public partial class mainGame : MonoBehaviour
                 // A code is valid when d0*d2 equals the two-digit number d4d6 and d1*d3 equals
                 // d5d7, with d3 and d7 not zero. For example, 2,3,4,5,0,1,8,5: 2*4=8 gives 08, and
                 // 3*5=15 gives 15.
-                if (gf[0] * gf[2] == ((gf[4] * 10) + gf[6]) && (gf[1] * gf[3]) == ((gf[5] * 10) + gf[7]) && gf[3] != 0 && gf[7] != 0)
+                if (digits[0] * digits[2] == ((digits[4] * 10) + digits[6]) && (digits[1] * digits[3]) == ((digits[5] * 10) + digits[7]) && digits[3] != 0 && digits[7] != 0)
                 {
                     if (!have)
                     {
@@ -723,7 +723,7 @@ public partial class mainGame : MonoBehaviour
                             isCode = true;
                             ES3.Save<bool>("isCode", isCode, settings);
                             addRandomBuff();
-                            codeDoneList.Add(gf);
+                            codeDoneList.Add(digits);
                             ES3.Save<List<int[]>>("codeDoneList", codeDoneList, settings);
                         }
                     }
@@ -767,7 +767,7 @@ public partial class mainGame : MonoBehaviour
     public void addRandomBuff()
     {
         GameObject buffNode = tools.setAObject(tools.loadPrefab("buff"), this.transform, new Vector2(UnityEngine.Random.Range(-300, 300), UnityEngine.Random.Range(-100, 100)));
-        IEnumerator IE()
+        IEnumerator shrink()
         {
             yield return new WaitForSeconds(1.5f);
             buffNode.transform.DOKill();
@@ -802,7 +802,7 @@ public partial class mainGame : MonoBehaviour
 
         buffNode.transform.localScale = new Vector2();
         buffNode.transform.DOScale(new Vector2(1, 1), 0.5f);
-        StartCoroutine(IE());
+        StartCoroutine(shrink());
     }//添加buff栏界面buff并保存
     /// <summary>
     /// With useIE true, callback runs when the ad closes, whether or not it was watched to the end.
@@ -892,20 +892,20 @@ public partial class mainGame : MonoBehaviour
     {
         if (battleState)
         {
-            bool gg = false;
+            bool mute = false;
             switch (gameTimeScale)
             {
                 case 1:
                     gameTimeScale = 0.5f;
-                    gg = true;
+                    mute = true;
                     break;
                 case 0.5f:
                     gameTimeScale = 0.2f;
-                    gg = true;
+                    mute = true;
                     break;
                 case 0.2f:
                     gameTimeScale = 1;
-                    gg = false;
+                    mute = false;
                     break;
             }
             speedButtonNode.transform.Find("text").GetComponent<UnityEngine.UI.Text>().text = "x" + gameTimeScale;
@@ -915,7 +915,7 @@ public partial class mainGame : MonoBehaviour
             {
                 Time.timeScale = gameTimeScale;
                 bgmAudio.pitch = gameTimeScale;
-                muteAllWalkAudio(gg);
+                muteAllWalkAudio(mute);
             }
         }
         else

@@ -395,7 +395,7 @@ public partial class mainGame : MonoBehaviour {
     /// black.
     /// </summary>
     void lastUp() {
-        IEnumerator doit() {
+        IEnumerator showChoice() {
             yield return new WaitForSeconds(2f);
             tools.loadBlack(delegate {
                 int buildNum = 2;
@@ -464,7 +464,7 @@ public partial class mainGame : MonoBehaviour {
 
                 // The buildings not taken go at the fade; the one taken stays until the player
                 // moves on.
-                void done() {
+                void enterBuilding() {
                     for (int i = 0; i < buildNum; i++) {
                         if (i != this.ind) {
                             Destroy(chooseNode[i]);
@@ -481,7 +481,7 @@ public partial class mainGame : MonoBehaviour {
 
                 // Used for skip and to move on. Nodes may already be gone, so the destroys are
                 // wrapped in a try block.
-                void done2() {
+                void skipBuilding() {
                     tools.playAudio("click", false, 1);
                     try {
                         for (int i = 0; i < buildNum; i++) {
@@ -596,7 +596,7 @@ public partial class mainGame : MonoBehaviour {
 
                                 IEnumerator wait() {
                                     yield return new WaitForSeconds(2);
-                                    tools.loadBlack(done);
+                                    tools.loadBlack(enterBuilding);
                                 }
 
                                 StartCoroutine(wait());
@@ -612,14 +612,15 @@ public partial class mainGame : MonoBehaviour {
                     addFunction();
                 }
 
-                // Listeners are cleared first so skip does not pile up done2 calls across stages.
+                // Listeners are cleared first so skip does not pile up skipBuilding calls across
+                // stages.
                 otherButton.GetComponent<Button>().onClick.RemoveAllListeners();
-                otherButton.GetComponent<Button>().onClick.AddListener(delegate { tools.loadBlack(done2); });
+                otherButton.GetComponent<Button>().onClick.AddListener(delegate { tools.loadBlack(skipBuilding); });
                 otherButton.GetComponent<RectTransform>().sizeDelta = new Vector2(500, 100);
                 otherTitle.GetComponent<RectTransform>().anchoredPosition = new Vector2(0, -otherButton.GetComponent<RectTransform>().anchoredPosition.y + 250);
             });
         }
 
-        StartCoroutine(doit());
+        StartCoroutine(showChoice());
     }
 }

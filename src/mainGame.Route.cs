@@ -98,7 +98,7 @@ public partial class mainGame : MonoBehaviour
         yield return new WaitForSeconds(0.5f);
         // pauseGame(1) here is paired with pauseGame(-1) in the button listener.
         pauseGame(1);
-        GameObject gameObject = tools.setAObject(tools.loadPrefab("chooseRoute"), this.transform, new Vector2(0f, 0f));
+        GameObject chooser = tools.setAObject(tools.loadPrefab("chooseRoute"), this.transform, new Vector2(0f, 0f));
         List<int> list = new List<int>();
         for (int i = 0; i < 10; i++)
         {
@@ -109,100 +109,100 @@ public partial class mainGame : MonoBehaviour
         // routes are offered and never the same one twice.
         for (int j = 0; j < 3; j++)
         {
-            GameObject gameObject2 = tools.setAObject(tools.loadPrefab("startRoute"), gameObject.transform, new Vector2(-390 + 390 * j, -10f));
-            string text2 = "";
-            int num = 0;
-            int[] array = new int[2];
+            GameObject routeNode = tools.setAObject(tools.loadPrefab("startRoute"), chooser.transform, new Vector2(-390 + 390 * j, -10f));
+            string routeName = "";
+            int skillId = 0;
+            int[] cardIds = new int[2];
             // The list holds 0..9 only, so case 10 is never selected by this loop.
             switch (list[j])
             {
                               case 0:
-                    text2 = "狂战士路线";
-                    num = 37;
-                    array[0] = 5;
-                    array[1] = 24;
+                    routeName = "狂战士路线";
+                    skillId = 37;
+                    cardIds[0] = 5;
+                    cardIds[1] = 24;
                     break;
                 case 1:
-                    text2 = "水果路线";
-                    num = 12;
-                    array[0] = 3006;
-                    array[1] = 3003;
+                    routeName = "水果路线";
+                    skillId = 12;
+                    cardIds[0] = 3006;
+                    cardIds[1] = 3003;
                     break;
                 case 2:
-                    text2 = "蔬菜路线";
-                    num = 1;
-                    array[0] = 54;
-                    array[1] = 2002;
+                    routeName = "蔬菜路线";
+                    skillId = 1;
+                    cardIds[0] = 54;
+                    cardIds[1] = 2002;
                     break;
                 case 3:
-                    text2 = "连击路线";
-                    num = 25;
-                    array[0] = 3008;
-                    array[1] = 44;
+                    routeName = "连击路线";
+                    skillId = 25;
+                    cardIds[0] = 3008;
+                    cardIds[1] = 44;
                     break;
                 case 4:
-                    text2 = "球类路线";
-                    num = 0;
-                    array[0] = 71;
-                    array[1] = 1002;
+                    routeName = "球类路线";
+                    skillId = 0;
+                    cardIds[0] = 71;
+                    cardIds[1] = 1002;
                     break;
                 case 5:
-                    text2 = "玩具路线";
-                    num = 11;
-                    array[0] = 4004;
-                    array[1] = 4005;
+                    routeName = "玩具路线";
+                    skillId = 11;
+                    cardIds[0] = 4004;
+                    cardIds[1] = 4005;
                     break;
                 case 6:
-                    text2 = "动物路线";
-                    num = 48;
-                    array[0] = 5000;
-                    array[1] = 5005;
+                    routeName = "动物路线";
+                    skillId = 48;
+                    cardIds[0] = 5000;
+                    cardIds[1] = 5005;
                     break;
                 case 7:
-                    text2 = "垃圾食品路线";
-                    num = 13;
-                    array[0] = 6003;
-                    array[1] = 6006;
+                    routeName = "垃圾食品路线";
+                    skillId = 13;
+                    cardIds[0] = 6003;
+                    cardIds[1] = 6006;
                     break;
                 case 8:
-                    text2 = "重击路线";
-                    num = 8;
-                    array[0] = 49;
-                    array[1] = 3012;
+                    routeName = "重击路线";
+                    skillId = 8;
+                    cardIds[0] = 49;
+                    cardIds[1] = 3012;
                     break;
                 case 9:
-                    text2 = "幸运儿路线";
-                    num = 26;
-                    array[0] = 78;
-                    array[1] = 35;
+                    routeName = "幸运儿路线";
+                    skillId = 26;
+                    cardIds[0] = 78;
+                    cardIds[1] = 35;
                     break;
                 case 10:
-                    text2 = "盾击路线";
-                    num = 9;
-                    array[0] = 41;
-                    array[1] = 3002;
+                    routeName = "盾击路线";
+                    skillId = 9;
+                    cardIds[0] = 41;
+                    cardIds[1] = 3002;
                     break;
             }
-            gameObject2.transform.Find("title").GetComponent<Text>().text = text2;
-            GameObject gameObject3 = tools.setAObject(tools.loadPrefab("skill"), gameObject2.transform, new Vector2(0f, 80f));
-            gameObject3.GetComponent<skill>().initSkill(tools.skillConfig[num], this);
-            gameObject3.transform.localScale = new Vector2(0.85f, 0.85f);
-            GameObject[] array2 = new GameObject[2];
+            routeNode.transform.Find("title").GetComponent<Text>().text = routeName;
+            GameObject skillNode = tools.setAObject(tools.loadPrefab("skill"), routeNode.transform, new Vector2(0f, 80f));
+            skillNode.GetComponent<skill>().initSkill(tools.skillConfig[skillId], this);
+            skillNode.transform.localScale = new Vector2(0.85f, 0.85f);
+            GameObject[] cardNodes = new GameObject[2];
             for (int i2 = 0; i2 < 2; i2++)
             {
-                array2[i2] = tools.setAObject(tools.loadPrefab("card"), gameObject2.transform, new Vector2(-82 + 164 * i2, -125f));
-                array2[i2].GetComponent<card>().initCard(tools.cardConfig[array[i2]], this, -1f);
-                array2[i2].transform.localScale = new Vector2(0.8f, 0.8f);
+                cardNodes[i2] = tools.setAObject(tools.loadPrefab("card"), routeNode.transform, new Vector2(-82 + 164 * i2, -125f));
+                cardNodes[i2].GetComponent<card>().initCard(tools.cardConfig[cardIds[i2]], this, -1f);
+                cardNodes[i2].transform.localScale = new Vector2(0.8f, 0.8f);
             }
-            // The lambda captures array, num, array2 and gameObject3 from this iteration of j, so
-            // each button grants its own route's two cards and skill.
-            gameObject2.transform.Find("go").GetComponent<Button>().onClick.AddListener(delegate
+            // The lambda captures cardIds, skillId, cardNodes and skillNode from this iteration of
+            // j, so each button grants its own route's two cards and skill.
+            routeNode.transform.Find("go").GetComponent<Button>().onClick.AddListener(delegate
             {
                 // Cards are copied from the config entry before adding, so the config template
                 // itself is not handed to the pack.
-                addCard(0, (card)tools.CopyObject(tools.cardConfig[array[0]].copy()), (Vector2)array2[0].transform.position, false);
-                addCard(0, (card)tools.CopyObject(tools.cardConfig[array[1]].copy()), (Vector2)array2[1].transform.position, false);
-                addSkill(tools.skillConfig[num], (Vector2)gameObject3.transform.position, false);
+                addCard(0, (card)tools.CopyObject(tools.cardConfig[cardIds[0]].copy()), (Vector2)cardNodes[0].transform.position, false);
+                addCard(0, (card)tools.CopyObject(tools.cardConfig[cardIds[1]].copy()), (Vector2)cardNodes[1].transform.position, false);
+                addSkill(tools.skillConfig[skillId], (Vector2)skillNode.transform.position, false);
                 // runPoint must run before pauseGame(-1) so the road's enemy list and fight
                 // deck exist when play resumes.
                 runPoint(runTime);
@@ -210,7 +210,7 @@ public partial class mainGame : MonoBehaviour
                 step2.SetActive(true);
                 // Destroying the chooser removes all three route panels together with their
                 // buttons, so only one route can be taken.
-                Destroy(gameObject);
+                Destroy(chooser);
             });
         }
         // The guide step runs after all three route panels exist, so it can point at them.
