@@ -65,8 +65,7 @@ public class Tools : MonoBehaviour
     // 文本配置
     private TextAsset getJsonFile(string path)
     {
-        TextAsset ta = Resources.Load(path) as TextAsset;
-        return ta;
+        return Resources.Load(path) as TextAsset;
     }
 
 
@@ -259,7 +258,7 @@ public class Tools : MonoBehaviour
         var type = obj.GetType();
         // Value types are returned as they are, because boxing has already made them a separate
         // copy.
-        if (type.IsValueType == true)
+        if (type.IsValueType)
         {
             target = obj;
         }
@@ -270,7 +269,7 @@ public class Tools : MonoBehaviour
             target = Activator.CreateInstance(type);
             // Only public members are copied. ICloneable values use their own Clone, so an array
             // comes back as a new array that shares the same element objects.
-            foreach (var member in obj.GetType().GetMembers())
+            foreach (var member in type.GetMembers())
             {
                 if (member.MemberType == System.Reflection.MemberTypes.Field)
                 {
@@ -436,8 +435,6 @@ public class Tools : MonoBehaviour
             Vector2 v = new Vector2(guideConfig[guideNum].pos[0], guideConfig[guideNum].pos[1]);
             rt2.anchoredPosition = v;
             rt.anchoredPosition = v;
-            rt = guideLight.GetComponent<RectTransform>();
-            rt2 = guideButton.GetComponent<RectTransform>();
             v = new Vector2(guideConfig[guideNum].size[0], guideConfig[guideNum].size[1]);
             rt2.sizeDelta = v;
             rt.sizeDelta = v;

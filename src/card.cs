@@ -112,10 +112,10 @@ public class card:MonoBehaviour
         // existing colour.
         switch(quality)
         {
-            case -1: this.qualityImage.color = new Color((float)0, (float)0, (float)0, (float)180/255); break;
-            case 0:this.qualityImage.color= new Color((float)0,(float)0,(float)180/255,(float)180/255);break;
-            case 1: this.qualityImage.color = new Color((float)180/255, (float)0, (float)100/255, (float)180/255); break;
-            case 2: this.qualityImage.color = new Color((float)180 / 255, (float)100/255, (float)0/255, (float)180/255); break;
+            case -1: this.qualityImage.color = new Color(0, 0, 0, 180f / 255); break;
+            case 0:this.qualityImage.color= new Color(0, 0, 180f / 255, 180f / 255);break;
+            case 1: this.qualityImage.color = new Color(180f / 255, 0, 100f / 255, 180f / 255); break;
+            case 2: this.qualityImage.color = new Color(180f / 255, 100f / 255, 0, 180f / 255); break;
         }
     }
 

@@ -73,17 +73,17 @@ public class enemy : player
                 this.attr.bloodMax = (int)(10 * (1+(mg.streetNum-1)*0.5f));
                 // Attack grows with the cooldown: speed 4 gives 1, speed 20 gives 9, before
                 // stepAttack. Type 1 doubles the whole sum.
-                this.attr.attackBase =(int)((float)attr.attackSpeed / (float)4 * 2 - 1)+mg.stepAttack;break;
+                this.attr.attackBase =(int)(attr.attackSpeed / 4 * 2 - 1)+mg.stepAttack;break;
             case 1:
                 this.attr.bloodMax = (int)(20 * (1 + (mg.streetNum - 1) * 0.5f));
-                this.attr.attackBase = ((int)((float)attr.attackSpeed / (float)4 * 2 - 1) + mg.stepAttack)*2;break;
+                this.attr.attackBase = ((int)(attr.attackSpeed / 4 * 2 - 1) + mg.stepAttack)*2;break;
         }
         this.attr.bloodMax += (int)(this.attr.bloodMax * mg.stepBlood);
         this.attr.bloodNow = this.attr.bloodMax;
         this.isSelf = false;
         cdNode.SetActive(true);
         bloodNumText.text = this.attr.bloodNow.ToString();
-        bloodBar.fillAmount = (float)this.attr.bloodNow / (float)this.attr.bloodMax;
+        bloodBar.fillAmount = (float)this.attr.bloodNow / this.attr.bloodMax;
         armorBar.GetComponent<RectTransform>().anchoredPosition = new Vector2(65,0);
         nameNode.text = e.playerName;
         // attackSpeed is the seconds between attacks, so a larger divisor means faster attacks.
@@ -127,7 +127,7 @@ public class enemy : player
             {
                 case -1: showTalk(36,2,1); break;
                 case 0: for(int j=0;j<mg.enemyNum;j++)
-                        mg.enemyNow[j].attackSpeedUp += (float)effect[i][1] / 100f;
+                        mg.enemyNow[j].attackSpeedUp += effect[i][1] / 100f;
                     showTalk(0, 2, 1); break;
                 case 1:
                     for (int j = 0; j < mg.enemyNum; j++)
@@ -137,13 +137,13 @@ public class enemy : player
                     showTalk(1, 2, 1); break;
                 // Timed skills only add to intervals and amounts here; Update fires them when each
                 // interval has passed.
-                case 2: attackDoubleTime += (float)effect[i][1]; break;
-                case 3: clearArmorTime += (float)effect[i][1]; break;
-                case 4: recoverTime += (float)effect[i][1];recoverRatio += effect[i][2]; break;
+                case 2: attackDoubleTime += effect[i][1]; break;
+                case 3: clearArmorTime += effect[i][1]; break;
+                case 4: recoverTime += effect[i][1];recoverRatio += effect[i][2]; break;
                 case 5: for (int j = 0; j < mg.enemyNum; j++)
                         mg.enemyNow[j].changeIgnore(effect[i][1]);
                     showTalk(5, 2, 1); break;
-                case 6: ignoreAddTime += (float)effect[i][1];
+                case 6: ignoreAddTime += effect[i][1];
                     ignoreAddNum +=effect[i][2];
                     break;
                 case 7: for (int j = 0; j < mg.enemyNum; j++)
@@ -151,7 +151,7 @@ public class enemy : player
                         mg.enemyNow[j].changeBlood(1, effect[i][1], -1);
                     }
                     showTalk(7, 2, 1); break;
-                case 8: minEnergyTime += (float)effect[i][1];
+                case 8: minEnergyTime += effect[i][1];
                     minEnergyNum +=effect[i][2];
                     break;
                 case 9: mg.longEnergyChange += effect[i][1];
@@ -159,11 +159,11 @@ public class enemy : player
                     showTalk(9,2,1);break;
                 case 10:mg.energyMaxChange -= effect[i][1];
                     showTalk(10,2,1);break;
-                case 11:mg.energyMoveSpeed -= (float)effect[i][1]/100f;
+                case 11:mg.energyMoveSpeed -= effect[i][1]/100f;
                     showTalk(11, 2, 1); break;
                 case 12:mg.badCostDouble +=effect[i][1];
                     showTalk(12, 2, 1); break;
-                case 13: giveWorryTime += (float)effect[i][1];//给牌
+                case 13: giveWorryTime += effect[i][1];//给牌
                     giveWorryNum +=effect[i][2];
                     break;
                 case 14:for(int j=0;j<effect[i][1];j++)
@@ -190,15 +190,15 @@ public class enemy : player
                     }
                     mg.fightPack = mg.tools.RandomSortList<card>(mg.fightPack);
                     mg.renewNextCard();break;
-                case 21:    giveHeavyTime += (float)effect[i][1];//给沉重
+                case 21:    giveHeavyTime += effect[i][1];//给沉重
                     giveHeavyNum += effect[i][2];
                     break;
                 case 22: mg.enemysTrans.transform.DOLocalMoveX(-150, 0.3f);showTalk(22, 2, 1); break;
-                case 23: mg.speedMoveSpeed -= (float)effect[i][1] / 100f; showTalk(23, 2, 1); break;
+                case 23: mg.speedMoveSpeed -= effect[i][1] / 100f; showTalk(23, 2, 1); break;
                 case 24: for (int j = 0; j < mg.enemyNum; j++)
-                        mg.enemyNow[j].attackSpeedMoveUp += (float)effect[i][1] / 100f;
+                        mg.enemyNow[j].attackSpeedMoveUp += effect[i][1] / 100f;
                     showTalk(24, 2, 1); break;
-                case 25: mg.energyRunSpeed += (float)effect[i][1] / 100f;showTalk(25, 2, 1);break;
+                case 25: mg.energyRunSpeed += effect[i][1] / 100f;showTalk(25, 2, 1);break;
             }
         }
     }

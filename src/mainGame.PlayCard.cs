@@ -78,7 +78,7 @@ public partial class mainGame : MonoBehaviour
                     // Bonus for missing health, counted in whole tenths. Example: blood 30/100
                     // gives (100-30)/10 = 7 steps. With per-step 2 and base 4, that is (4 + 14) *
                     // double. Blood 35/100 gives 6.5, which the cast truncates to 6.
-                    trueDamageFactor[i] = (baseChange + damageChange + (int)((100 - (float)playerNow.attr.bloodNow / (float)playerNow.attr.bloodMax * 100) / 10) * (handPack[i].useEffect[1][2] + shortFactorChange2[0])) * damageDouble2;
+                    trueDamageFactor[i] = (baseChange + damageChange + (int)((100 - (float)playerNow.attr.bloodNow / playerNow.attr.bloodMax * 100) / 10) * (handPack[i].useEffect[1][2] + shortFactorChange2[0])) * damageDouble2;
                     break;
                 case 13:
                     trueDamageFactor[i] = (playerNow.attr.armorNow * baseChange + damageChange) * damageDouble2;
@@ -120,7 +120,7 @@ public partial class mainGame : MonoBehaviour
                 case 109:
                     // Same tenths rule as case 12, applied to armour. Each full 10% of missing
                     // health adds one step.
-                    trueArmorFactor[i] = (baseChange + armorChange + (int)((100 - (float)playerNow.attr.bloodNow / (float)playerNow.attr.bloodMax * 100) / 10) * (handPack[i].useEffect[1][2] + shortFactorChange2[0])) * armorDouble2;
+                    trueArmorFactor[i] = (baseChange + armorChange + (int)((100 - (float)playerNow.attr.bloodNow / playerNow.attr.bloodMax * 100) / 10) * (handPack[i].useEffect[1][2] + shortFactorChange2[0])) * armorDouble2;
                     break;
                 case 118:
                     int armorNum = 0;
@@ -1028,7 +1028,7 @@ public partial class mainGame : MonoBehaviour
         }
         changeCoin(1, missionRewardCoin);
         playerNow.changeBlood(1, skillEndRecover, -1);
-        if ((float)playerNow.attr.bloodNow / (float)playerNow.attr.bloodMax <= 0.5f)
+        if ((float)playerNow.attr.bloodNow / playerNow.attr.bloodMax <= 0.5f)
         {
             playerNow.changeBlood(1, skillEnd50PRecover, -1);
         }

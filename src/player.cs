@@ -99,7 +99,7 @@ public class player : MonoBehaviour
 
         bloodNumText.text = attr.bloodNow.ToString();
 
-        bloodBar.fillAmount = (float)attr.bloodNow / (float)attr.bloodMax;
+        bloodBar.fillAmount = (float)attr.bloodNow / attr.bloodMax;
 
         // 65 is the full width of the blood bar; the armor bar sits at its right end, and
         // changeBlood later moves it to 65 * bloodBar.fillAmount.
@@ -577,7 +577,7 @@ public class player : MonoBehaviour
             // being added or removed twice.
             if (isSelf == true)
             {
-                if ((float)attr.bloodNow / (float)attr.bloodMax <= 0.5f)
+                if ((float)attr.bloodNow / attr.bloodMax <= 0.5f)
                 {
                     if(mg.skill50PDamageUpState == false)
                     {
@@ -614,13 +614,13 @@ public class player : MonoBehaviour
             // armor with max 80 gives 0.6 and 0.4.
             if (attr.armorNow + attr.bloodNow > attr.bloodMax)
             {
-                armorBar.fillAmount = (float)attr.armorNow / ((float)attr.armorNow + (float)attr.bloodNow);
-                bloodBar.fillAmount = (float)attr.bloodNow / ((float)attr.bloodNow + (float)attr.armorNow);
+                armorBar.fillAmount = (float)attr.armorNow / (attr.armorNow + attr.bloodNow);
+                bloodBar.fillAmount = (float)attr.bloodNow / (attr.bloodNow + attr.armorNow);
             }
             else
             {
-                armorBar.fillAmount = (float)attr.armorNow / (float)attr.bloodMax;
-                bloodBar.fillAmount = (float)attr.bloodNow / (float)attr.bloodMax;
+                armorBar.fillAmount = (float)attr.armorNow / attr.bloodMax;
+                bloodBar.fillAmount = (float)attr.bloodNow / attr.bloodMax;
             }
             bloodNumText.text = attr.bloodNow.ToString();
             if (attr.armorNow > 0)
