@@ -620,8 +620,8 @@ public partial class mainGame : MonoBehaviour
                     break;
                 // 召唤时散射
                 case 112:
-                    int tar = (int)(energyBar.transform.localScale.x * 5);
-                    playerNow.changeBlood(2, trueArmor * tar, bloodChange);
+                    int barTimes = (int)(energyBar.transform.localScale.x * 5);
+                    playerNow.changeBlood(2, trueArmor * barTimes, bloodChange);
                     energyBar.transform.localScale = new Vector2(0, 1);
                     break;
                 // 立即回复
